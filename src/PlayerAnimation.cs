@@ -67,7 +67,7 @@ public class PlayerAnimation : MonoBehaviour {
 
         modelAnimation.Stop();
 		modelAnimation.Play("idle1");
-        // Plain SendMessage requires a receiver, so a missing SyncAnimation handler logs an error.
+        // Plain SendMessage requires a receiver; AnimationSync on the model receives it.
         SendMessage("SyncAnimation", "idle1");
 	}
 
