@@ -51,7 +51,12 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => StandIn.Output.WriteLine("log: " + message);
-		public static void LogError(object message) => StandIn.Output.WriteLine("error: " + message);
+		public static void LogError(object message)
+		{
+			StandIn.Errors.Add(message.ToString());
+			StandIn.Output.WriteLine("error: " + message);
+		}
+		public static void LogException(Exception exception) => LogError(exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace);
 	}
 
 	/// <summary>Kept in a file in the data folder, so that the next run sees them.</summary>

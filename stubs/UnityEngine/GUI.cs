@@ -111,7 +111,7 @@ namespace UnityEngine
 				keyCode = Input.FirstDown ?? KeyCode.None
 			};
 			foreach (var b in Scene.behaviours.ToList())
-				if (!b.destroyed && b.gameObject.active && b.enabled && b.awoken)
+				if (!b.destroyed && b.gameObject.active && b.enabled && b.started)
 				{
 					color = Color.white;
 					Messages.Call(b, "OnGUI");

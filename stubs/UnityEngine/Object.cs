@@ -257,7 +257,12 @@ namespace UnityEngine
 			}
 			object result;
 			try { result = m.Invoke(b, call); }
-			catch (TargetInvocationException e) { throw e.InnerException; }
+			catch (TargetInvocationException e)
+			{
+				// The engine logs a script's exception and goes on with the frame.
+				Debug.LogException(e.InnerException);
+				return null;
+			}
 			if (result is IEnumerator routine) b.StartCoroutine(routine);
 			return result;
 		}

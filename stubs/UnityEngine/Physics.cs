@@ -31,7 +31,7 @@ namespace UnityEngine
 		internal void Step(float dt)
 		{
 			Vector3 gravity = useGravity ? Physics.gravity : Vector3.zero;
-			velocity += impulse / mass + (force / mass + gravity) * dt;
+			if (!isKinematic) velocity += impulse / mass + (force / mass + gravity) * dt;
 			force = impulse = Vector3.zero;
 			if (isKinematic) return;
 			transform.position += velocity * dt;

@@ -57,7 +57,7 @@ namespace UnityEngine
 		static void ForEach(string message)
 		{
 			foreach (var b in behaviours.ToList())
-				if (Live(b) && b.enabled && b.awoken) Messages.Call(b, message);
+				if (Live(b) && b.enabled && b.started) Messages.Call(b, message);
 		}
 
 		internal static void Frame()
@@ -166,7 +166,15 @@ namespace UnityEngine
 			while (co.routine.Count > 0)
 			{
 				var top = co.routine.Peek();
-				if (!top.MoveNext())
+				bool more;
+				try { more = top.MoveNext(); }
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+					co.routine.Clear();
+					break;
+				}
+				if (!more)
 				{
 					co.routine.Pop();
 					continue;

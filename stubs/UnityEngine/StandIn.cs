@@ -11,6 +11,8 @@ namespace UnityEngine
 	public static class StandIn
 	{
 		public static TextWriter Output = Console.Out;
+		/// <summary>The errors logged since the last Reset.</summary>
+		public static readonly List<string> Errors = new List<string>();
 		/// <summary>The folder of PlayerPrefs and Application.persistentDataPath.</summary>
 		public static string DataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".standin-player");
 		/// <summary>The master server's list of hosts, shared by the runs on this machine.</summary>
@@ -20,7 +22,7 @@ namespace UnityEngine
 		public static void LoadFirstLevel() => Scene.LoadLevel(0);
 
 		/// <summary>Makes a prefab: an asset that is not in the level and is only copied by Instantiate.</summary>
-		public static T Prefab<T>(Func<T> build) where T : Object
+		public static T Prefab<T>(Func<T> build)
 		{
 			Scene.buildingPrefab++;
 			try { return build(); }
@@ -60,6 +62,7 @@ namespace UnityEngine
 		{
 			Network.Reset();
 			Scene.Reset();
+			Errors.Clear();
 			Input.Reset();
 			Physics.Reset();
 			GUI.lines = new List<string>();
