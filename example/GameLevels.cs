@@ -148,7 +148,8 @@ namespace Example
 			dock.skin = Skin();
 			dock.padding = new RectOffset(10, 10, 10, 10);
 			dock.buttons = new[] {
-				Dock(PlayerAttributes.WeaponStates.FORCE_PULL, "Pull"), Dock(PlayerAttributes.WeaponStates.FORCE_PUNT, "Punt"),
+				Dock(PlayerAttributes.WeaponStates.FORCE_PULL, "Pull"), Dock(PlayerAttributes.WeaponStates.SHOCKWAVE, "Push"),
+				Dock(PlayerAttributes.WeaponStates.FORCE_PUNT, "Punt"),
 				Dock(PlayerAttributes.WeaponStates.FORCE_REJECT, "Reject"), Dock(PlayerAttributes.WeaponStates.FORCE_BURN, "Burn") };
 			var pow = Add<PowIndicator>(hud);
 			pow.powTexture = Texture("pow ring", 400, 256);

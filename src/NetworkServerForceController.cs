@@ -69,14 +69,14 @@ public class NetworkServerForceController : MonoBehaviour
                         {
                             // Magnitude is eSense / 15, e.g. 60 gives 4. Beyond the cutoff
                             // distance the force stays zero.
-                            force = Vector3.Normalize(distanceToTarget) * ((float)eSense / 15);
+                            force = Vector3.Normalize(-distanceToTarget) * ((float)eSense / 15);
                         }
                     }
                     else if (mode == PlayerAttributes.WeaponStates.PUSH)
                     {
                         if (distanceToTarget.magnitude < pushPullCutoffDistance)
                         {
-                            force = Vector3.Normalize(-distanceToTarget) * ((float)eSense / 15);
+                            force = Vector3.Normalize(distanceToTarget) * ((float)eSense / 15);
                         }
                     }
                     else if (mode == PlayerAttributes.WeaponStates.LIFT)

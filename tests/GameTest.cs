@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Runs the game as the program starts it: the levels of example/, level 0 first, with
+/// player preferences and data in a temporary folder.</summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly StringWriter log = new StringWriter();
+	readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	protected GameTest()
+	{
+		StandIn.Reset();
+		StandIn.Output = log;
+		StandIn.DataPath = data;
+		StandIn.MasterServerFile = Path.Combine(data, "hosts.txt");
+		Directory.CreateDirectory(data);
+		Localizer.SetLanguage(Localizer.Language.English);
+		ThinkGearEx.attention = ThinkGearEx.meditation = 0;
+		ThinkGearEx.poorSignal = 200;
+		GameLevels.Register();
+	}
+
+	/// <summary>Loads level 0 and runs its first frame; no headset port answers quickly here.</summary>
+	protected void Start()
+	{
+		StandIn.LoadFirstLevel();
+		Driver.connectTimeout = 0.05f;
+		StandIn.Frame();
+	}
+
+	protected static ThinkGearEx Driver => GameObject.Find("ThinkGear Driver").GetComponent<ThinkGearEx>();
+
+	protected static void Click(string text)
+	{
+		StandIn.Click(text);
+		StandIn.Frame();
+	}
+
+	protected static void Key(KeyCode key)
+	{
+		StandIn.Press(key);
+		StandIn.Frame();
+	}
+
+	protected static bool Shows(string line) => StandIn.Screen.Contains(line);
+
+	/// <summary>From the headset menu in demo mode to the given menu level.</summary>
+	protected void StartDemo()
+	{
+		Start();
+		Click("Enable demo mode");
+		Click("Connect");
+		StandIn.Frames(2);
+	}
+
+	/// <summary>Main menu → Tutorial (a single-player server), then spawn the player.</summary>
+	protected void StartTutorial(bool spawn = true)
+	{
+		StartDemo();
+		Click("Tutorial");
+		StandIn.Frames(3);
+		if (!spawn) return;
+		StandIn.Seconds(1.6f);
+		Key(KeyCode.Space);
+		StandIn.Seconds(0.3f);
+	}
+
+	protected static PlayerAttributes Player => GameObject.Find("Player").GetComponent<PlayerAttributes>();
+
+	public void Dispose()
+	{
+		var driver = GameObject.Find("ThinkGear Driver");
+		if (driver) driver.GetComponent<ThinkGearEx>().StopStream();
+		StandIn.Reset();
+		try { Directory.Delete(data, true); } catch (IOException) { }
+	}
+}
