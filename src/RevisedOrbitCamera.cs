@@ -31,8 +31,11 @@ public class RevisedOrbitCamera : MonoBehaviour {
 		if (!target)
 			return;
 		
-		yaw += Input.GetAxis("Mouse X") * xSpeed;
-		pitch = Mathf.Clamp(pitch - Input.GetAxis("Mouse Y") * ySpeed, minPitch, maxPitch);
+		// Orbits while the right button is held, so that the mouse can point at objects.
+		if (Input.GetMouseButton(1)) {
+			yaw += Input.GetAxis("Mouse X") * xSpeed;
+			pitch = Mathf.Clamp(pitch - Input.GetAxis("Mouse Y") * ySpeed, minPitch, maxPitch);
+		}
 		
 		Quaternion rotation = Quaternion.Euler(pitch, yaw, 0);
 		transform.position = target.position + Vector3.up * height + rotation * new Vector3(0, 0, -distance);

@@ -67,6 +67,7 @@ namespace UnityEngine
 		public static Vector3 mousePosition => mouse;
 		public static bool anyKeyDown => down.Count > 0;
 
+		public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKeyDown(string name) => down.Any(k => k.ToString().Equals(name, StringComparison.OrdinalIgnoreCase));
 		public static bool GetButton(string name) => Button(name).Any(held.Contains);
