@@ -77,7 +77,9 @@ public class ForceTests : GameTest
 		StandIn.Seconds(0.5f);
 		Assert.Equal((2, 30), (Player.eSenseType, Player.eSenseValue));
 		Assert.Contains("Texture meditation meter", StandIn.Screen);
-		Assert.True(heat.total > 0 && heat.total % 30 == 0);
+		int total = heat.total;
+		StandIn.Frames(5);
+		Assert.Equal(total + 5 * 30, heat.total);
 		Assert.True(sliding == block.rigidbody.velocity);
 		Click("Burn (on)");
 		Assert.Equal(W.NONE, Player.activeWeapon);
@@ -220,13 +222,28 @@ public class ForceTests : GameTest
 	}
 
 	[Fact]
+	public void ASlamOnAnotherPlayersModelGoesToItsOwner()
+	{
+		StartTutorial();
+		Reading(100, 0);
+		var model = (Transform)StandIn.InstantiateRemote(Prefabs.Model, new Vector3(1, 0, 1), Quaternion.identity, 1);
+		Select("Light Block");
+		Key(KeyCode.Alpha1);
+		for (int i = 0; i < 100 && !StandIn.SentRPCs.Any(r => r.method == "SlamRPC"); i++) StandIn.Frame();
+		var slam = StandIn.SentRPCs.Single(r => r.method == "SlamRPC");
+		Assert.Equal(model.gameObject, slam.target);
+		Assert.Equal(100, Player.health);
+		Assert.True(new Vector3(1, 0, 1) == model.position);
+	}
+
+	[Fact]
 	public void AtNoHealthThePlayerDiesOnceIntoARagdollAndAnyKeyRespawnsAfterThreeSeconds()
 	{
 		StartTutorial();
 		Reading(100, 0);
 		var model = Model;
 		var kinematics = model.GetComponent<KinematicsAttributes>();
-		var bones = model.GetComponentInChildren(typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>().bones;
+		var bones = ((SkinnedMeshRenderer)model.GetComponentInChildren(typeof(SkinnedMeshRenderer))).bones;
 		Select("Light Block");
 		Key(KeyCode.Alpha1);
 		for (int i = 0; i < 600 && Player.state != PlayerAttributes.PlayerStates.dying; i++) StandIn.Frame();
@@ -248,7 +265,7 @@ public class ForceTests : GameTest
 			ragdoll = GameObject.Find("Ragdoll(Clone)");
 		}
 		Assert.True(kinematics.velocity * 0.5f == ragdoll.rigidbody.velocity && kinematics.velocity.magnitude > 1, kinematics.velocity.ToString());
-		var ragdollBones = ragdoll.GetComponentInChildren(typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>().bones;
+		var ragdollBones = ((SkinnedMeshRenderer)ragdoll.GetComponentInChildren(typeof(SkinnedMeshRenderer))).bones;
 		Assert.True(pose.Zip(ragdollBones).All(b => Vector3.Distance(b.First, b.Second.position) < 0.15f));
 		StandIn.Release(KeyCode.W);
 		StandIn.Frame();
@@ -371,7 +388,7 @@ public class ForceTests : GameTest
 		Assert.False(label);
 		var ragdoll = GameObject.Find("Ragdoll(Clone)");
 		Assert.True(camera == Camera.main.transform.position);
-		var skin = ragdoll.GetComponentInChildren(typeof(Renderer)).GetComponent<Renderer>();
+		var skin = (Renderer)ragdoll.GetComponentInChildren(typeof(Renderer));
 		StandIn.Seconds(5.8f);
 		Assert.Equal("Transparent/Diffuse", skin.material.shader.name);
 		Assert.InRange(skin.material.color.a, 0.4f, 0.6f);
