@@ -168,6 +168,7 @@ public class TargetHighlight : MonoBehaviour {
 		SendMessage("OnPlayerDeselectedObject", null, SendMessageOptions.DontRequireReceiver);
 		
 		selectedObject = null;
+		playerAttributes.selectedObject = null;
 		selectionPlane.renderer.enabled = false;
 		// Resets the charge so the next pick starts from zero.
 		playerAttributes.chargeValue = 0;
