@@ -175,7 +175,7 @@ namespace Example
 			var medium = Prefabs.Movable("Medium Block", new Vector3(-5, 0.75f, 5), 5, 1.5f);
 			Add<PushMedium>(medium);
 			Add<RaiseMedium>(medium);
-			var heavy = Prefabs.Movable("Heavy Block", new Vector3(0, 1, 14), 20, 2);
+			var heavy = Prefabs.Movable("Heavy Block", new Vector3(8, 1, 14), 20, 2);
 			Add<PushHeavy>(heavy);
 			Add<RaiseHeavy>(heavy);
 		}
@@ -191,7 +191,9 @@ namespace Example
 		static void Tutorial()
 		{
 			GameLevel();
-			Add<TutorialInfoboxController>(new GameObject("Infobox Controller")).infoboxes = Prefabs.Infoboxes;
+			var infoboxes = new GameObject("Infobox Controller");
+			infoboxes.transform.position = new Vector3(0, 0, 15);
+			Add<TutorialInfoboxController>(infoboxes).infoboxes = Prefabs.Infoboxes;
 
 			var block = Prefabs.Movable("TutorialTrigger", new Vector3(0, 0.5f, 8), 1, 1);
 			block.tag = "TutorialTrigger";

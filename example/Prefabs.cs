@@ -166,7 +166,7 @@ namespace Example
 			var go = new GameObject("Infobox " + key);
 			var box = Add<BoxCollider>(go);
 			box.isTrigger = true;
-			box.size = new Vector3(12, 6, 12);
+			box.size = new Vector3(40, 10, 50);
 			var infobox = Add<Infobox>(go);
 			infobox.key = key;
 			infobox.helpImage = Texture("help " + key);
@@ -194,6 +194,7 @@ namespace Example
 			var trigger = Add<TutorialBurnTrigger>(go);
 			trigger.skin = ScriptableObject.CreateInstance<GUISkin>();
 			trigger.skinJp = ScriptableObject.CreateInstance<GUISkin>();
+			trigger.destroyObjects = new GameObject[0];
 			return go.transform;
 		});
 		static Transform crate;

@@ -99,6 +99,11 @@ namespace UnityEngine
 
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort)
 		{
+			if (isServer)
+			{
+				Debug.LogError("Failed to initialize network interface: a server is running already.");
+				return NetworkConnectionError.CreateSocketOrThreadFailure;
+			}
 			try
 			{
 				listener = new TcpListener(IPAddress.Loopback, listenPort);

@@ -61,7 +61,8 @@ namespace UnityEngine
 				return s;
 			}
 		}
-		internal virtual Vector3 Velocity => rigidbody ? rigidbody.velocity : Vector3.zero;
+		/// <summary>A body moved by its transform (kinematic, or a character controller) has none.</summary>
+		internal Vector3 Velocity => rigidbody && !rigidbody.isKinematic ? rigidbody.velocity : Vector3.zero;
 	}
 
 	public class BoxCollider : Collider
@@ -83,14 +84,11 @@ namespace UnityEngine
 	{
 		public float height = 2, radius = 0.5f;
 		public Vector3 center = new Vector3(0, 1, 0);
-		[NonSerialized] Vector3 lastVelocity;
 		public override Bounds bounds => new Bounds(transform.position + center, new Vector3(radius * 2, height, radius * 2));
-		internal override Vector3 Velocity => lastVelocity;
 
 		public CollisionFlags Move(Vector3 motion)
 		{
-			Vector3 start = transform.position;
-			Vector3 target = start + motion;
+			Vector3 target = transform.position + motion;
 			var flags = CollisionFlags.None;
 			var terrain = Terrain.activeTerrain;
 			if (terrain)
@@ -104,7 +102,6 @@ namespace UnityEngine
 				}
 			}
 			transform.position = target;
-			lastVelocity = (target - start) / Time.deltaTime;
 			return flags;
 		}
 	}
