@@ -126,6 +126,11 @@ public class ThinkGearEx : MonoBehaviour {
 		}
 	}
 
+	// Quitting from any menu releases the port.
+	public void OnApplicationQuit() {
+		StopStream();
+	}
+
 	public void Update() {
 		if(streaming) {
 			if(demoStream)
