@@ -214,6 +214,8 @@ namespace UnityEngine
 		internal object waitFor;
 		internal float resumeAt;
 		internal bool done;
+		/// <summary>The frame of its last yield: it goes on in a later frame.</summary>
+		internal int frame;
 	}
 
 	/// <summary>Calls methods by name, as the engine's messages do.</summary>

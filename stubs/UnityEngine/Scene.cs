@@ -186,6 +186,7 @@ namespace UnityEngine
 					continue;
 				}
 				co.waitFor = y;
+				co.frame = frameCount;
 				if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
 				return;
 			}
@@ -204,6 +205,8 @@ namespace UnityEngine
 					coroutines.Remove(co);
 					continue;
 				}
+				// One that yielded in this frame's Update (or before it) goes on in the next, as in the engine.
+				if (co.frame == frameCount) continue;
 				bool ready = co.waitFor switch
 				{
 					WaitForSeconds _ => Time.time + 1e-4f >= co.resumeAt,
