@@ -82,7 +82,7 @@ namespace UnityEngine
 		/// <summary>Whether the queued click is for the control with this text; it is used once.</summary>
 		internal static bool Clicked(string text)
 		{
-			if (click == null || clicked || (text ?? "").Trim() != click) return false;
+			if (click == null || clicked || Event.current.type == EventType.Used || (text ?? "").Trim() != click) return false;
 			clicked = true;
 			return true;
 		}
@@ -110,11 +110,15 @@ namespace UnityEngine
 				type = click != null ? EventType.MouseDown : Input.FirstDown is KeyCode ? EventType.KeyDown : EventType.Repaint,
 				keyCode = Input.FirstDown ?? KeyCode.None
 			};
-			foreach (var b in Scene.behaviours.ToList())
+			// As the engine hands events to the GUI on top first, the lowest depth (of each script's
+			// last OnGUI) goes first, and a click that one uses reaches none below it.
+			foreach (var b in Scene.behaviours.OrderBy(b => b.guiDepth).ToList())
 				if (!b.destroyed && b.gameObject.active && b.enabled && b.started)
 				{
 					color = Color.white;
+					depth = 0;
 					Messages.Call(b, "OnGUI");
+					b.guiDepth = depth;
 				}
 			foreach (var go in Scene.objects.Where(g => g.active).ToList())
 				foreach (var c in go.components)
@@ -122,7 +126,9 @@ namespace UnityEngine
 					if (c is GUIText text && text.enabled) Add("GUIText " + Quote(text.text));
 					if (c is GUITexture texture && texture.enabled) Add("GUITexture " + Name(texture.texture));
 				}
-			if (click != null && !clicked) StandIn.Output.WriteLine("note: no control \"" + click + "\" on the screen");
+			if (click != null && !clicked)
+				StandIn.Output.WriteLine(Event.current.type == EventType.Used ? "note: the GUI on top took the click on \"" + click + "\""
+					: "note: no control \"" + click + "\" on the screen");
 			click = null;
 			typed = null;
 		}

@@ -193,6 +193,8 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
+		/// <summary>The GUI.depth its last OnGUI set.</summary>
+		internal int guiDepth;
 		public Coroutine StartCoroutine(IEnumerator routine) => Scene.StartCoroutine(this, routine);
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
