@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -14,12 +16,20 @@ public abstract class GameTest : IDisposable
 	protected readonly StringWriter log = new StringWriter();
 	readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
+	/// <summary>The port NetworkController serves and joins on.</summary>
+	protected const int GamePort = 25000;
+
 	protected GameTest()
 	{
 		StandIn.Reset();
 		StandIn.Output = log;
 		StandIn.DataPath = data;
 		StandIn.MasterServerFile = Path.Combine(data, "hosts.txt");
+		// The game's server port moved to a free one, so that test runs beside each other don't clash.
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		StandIn.PortOffset = ((IPEndPoint)probe.LocalEndpoint).Port - GamePort;
+		probe.Stop();
 		Directory.CreateDirectory(data);
 		Localizer.SetLanguage(Localizer.Language.English);
 		ThinkGearEx.attention = ThinkGearEx.meditation = 0;

@@ -101,7 +101,7 @@ namespace UnityEngine
 		{
 			try
 			{
-				listener = new TcpListener(IPAddress.Loopback, listenPort);
+				listener = new TcpListener(IPAddress.Loopback, listenPort + StandIn.PortOffset);
 				listener.Start();
 			}
 			catch (SocketException e)
@@ -133,9 +133,14 @@ namespace UnityEngine
 		public static NetworkConnectionError Connect(string host, int remotePort)
 		{
 			client = new TcpClient();
-			connecting = client.ConnectAsync(host, remotePort);
+			// Nothing leaves this machine: an address off it is not tried and fails.
+			connecting = IsLocal(host) ? client.ConnectAsync(host, remotePort + StandIn.PortOffset)
+				: Task.FromException(new SocketException((int)SocketError.HostUnreachable));
 			return NetworkConnectionError.NoError;
 		}
+
+		static bool IsLocal(string host) =>
+			host == "localhost" || (IPAddress.TryParse(host, out var address) && IPAddress.IsLoopback(address));
 
 		/// <summary>Delivers the result of a connect attempt once it has one.</summary>
 		internal static void Poll()

@@ -17,6 +17,9 @@ namespace UnityEngine
 		public static string DataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".standin-player");
 		/// <summary>The master server's list of hosts, shared by the runs on this machine.</summary>
 		public static string MasterServerFile = Path.Combine(Path.GetTempPath(), "standin-masterserver.txt");
+		/// <summary>Added to the ports that servers listen on and clients connect to, so that test runs
+		/// beside each other, or beside a running game, don't share one.</summary>
+		public static int PortOffset;
 
 		public static void RegisterLevel(int index, string name, Action build) => Scene.levels[index] = (name, build);
 		public static void LoadFirstLevel() => Scene.LoadLevel(0);
