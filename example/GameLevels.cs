@@ -70,6 +70,8 @@ namespace Example
 			controller.tutorialMusic = Clip("tutorial music", 120);
 			controller.gameMusic = new[] { Clip("arena park music", 120) };
 			music.audio.loop = true;
+			// Plays from the start; the menus after this one keep it going.
+			music.audio.clip = controller.menuMusic;
 
 			Camera();
 			var menu = new GameObject("Headset Menu");
