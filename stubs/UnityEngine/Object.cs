@@ -193,6 +193,8 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
+		/// <summary>The GUI.depth its last OnGUI set.</summary>
+		internal int guiDepth;
 		public Coroutine StartCoroutine(IEnumerator routine) => Scene.StartCoroutine(this, routine);
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
@@ -214,6 +216,8 @@ namespace UnityEngine
 		internal object waitFor;
 		internal float resumeAt;
 		internal bool done;
+		/// <summary>The frame of its last yield: it goes on in a later frame.</summary>
+		internal int frame;
 	}
 
 	/// <summary>Calls methods by name, as the engine's messages do.</summary>
