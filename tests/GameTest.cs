@@ -45,6 +45,14 @@ public abstract class GameTest : IDisposable
 		StandIn.Frame();
 	}
 
+	/// <summary>Holds the headset readings still (the demo stream would move them).</summary>
+	protected static void Readings(float attention, float meditation)
+	{
+		Driver.enabled = false;
+		ThinkGearEx.attention = attention;
+		ThinkGearEx.meditation = meditation;
+	}
+
 	protected static ThinkGearEx Driver => GameObject.Find("ThinkGear Driver").GetComponent<ThinkGearEx>();
 
 	protected static void Click(string text)

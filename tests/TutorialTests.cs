@@ -16,6 +16,7 @@ public class TutorialTests : GameTest
 	public void TheTutorialRunsFromTheFirstInfoboxThroughGateAndCrateToTheArena()
 	{
 		StartTutorial();
+		Readings(70, 70);
 		StandIn.Seconds(0.5f);
 		Assert.True(Shows("Label \"Moving objects\""));
 
