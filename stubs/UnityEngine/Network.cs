@@ -131,8 +131,7 @@ namespace UnityEngine
 				lock (peers) peers.Add(server.EndAcceptTcpClient(result));
 				server.BeginAcceptTcpClient(Accept, server);
 			}
-			catch (ObjectDisposedException) { }
-			catch (SocketException) { }
+			catch (Exception e) when (e is ObjectDisposedException || e is SocketException || e is InvalidOperationException) { }
 		}
 
 		public static NetworkConnectionError Connect(string host, int remotePort)
