@@ -50,4 +50,71 @@ public class TutorialTests : GameTest
 		Assert.Equal("Arena Park", Application.loadedLevelName);
 		Assert.True(Network.isServer);
 	}
+
+	[Fact]
+	public void InfoboxesFollowInOrderAfterEachCompletedStepAndEndAfterTheLast()
+	{
+		StartTutorial();
+		var controller = GameObject.Find("Infobox Controller");
+		foreach (var header in new[] { "Burning", "To the arena" })
+		{
+			controller.SendMessage("OnAchievementCompleted");
+			StandIn.Seconds(3);
+			Assert.True(Shows("Label \"" + header + "\""));
+		}
+		controller.SendMessage("OnAchievementCompleted");
+		StandIn.Seconds(3);
+		Assert.Empty(Object.FindObjectsOfType(typeof(Infobox)));
+	}
+
+	[Fact]
+	public void TheGateIgnoresAnUntaggedObject()
+	{
+		StartTutorial();
+		var block = GameObject.Find("Light Block");
+		block.transform.position = new Vector3(0, 0.5f, 16);
+		block.rigidbody.velocity = new Vector3(0, 0, 5);
+		StandIn.Seconds(1);
+		var gate = GameObject.Find("Gate");
+		Assert.True(gate && !gate.GetComponent<TutorialEntryTrigger>().enabled);
+		Assert.True(GameObject.Find("Barrier"));
+	}
+
+	class Explosions : MonoBehaviour
+	{
+		public int count;
+		public void OnExploded() => count++;
+	}
+
+	[Fact]
+	public void BurnHeatAddsUpToOneExplosion()
+	{
+		StartTutorial();
+		var crate = (Transform)Object.Instantiate(Example.Prefabs.Crate, new Vector3(4, 0.5f, 4), Quaternion.identity);
+		var explosions = crate.gameObject.AddComponent<Explosions>();
+		int threshold = crate.GetComponent<Burnable>().burnThreshold;
+		for (int heat = 0; heat < threshold - 60; heat += 60) crate.SendMessage("TriggerBurn", 60);
+		Assert.Equal(0, explosions.count);
+		for (int i = 0; i < 10; i++) crate.SendMessage("TriggerBurn", 60);
+		Assert.Equal(1, explosions.count);
+	}
+
+	[Fact]
+	public void WithoutSinglePlayerTheExitConnectsAndOffersARetryOrASinglePlayerGame()
+	{
+		StartTutorial();
+		var exit = GameObject.Find("Exit Portal");
+		exit.GetComponent<TutorialPostFlight>().enableSinglePlayerOnly = false;
+		Player.character.position = exit.transform.position;
+		StandIn.Frames(10);
+		Assert.False(Network.isServer);
+		Assert.True(Shows("Label \"Couldn't find main server. Create a singleplayer game?\""));
+		Click("No, retry");
+		StandIn.Frame();
+		Assert.True(Shows("Button \"No, retry\""));
+		Click("Yes");
+		StandIn.Frames(5);
+		Assert.Equal("Arena Park", Application.loadedLevelName);
+		Assert.True(Network.isServer);
+	}
 }

@@ -149,7 +149,8 @@ namespace UnityEngine
 		/// <summary>Delivers the result of a connect attempt once it has one.</summary>
 		internal static void Poll()
 		{
-			if (connecting == null || !connecting.IsCompleted) return;
+			// On this machine an attempt is answered at once; waiting for it keeps runs repeatable.
+			if (connecting == null || !((IAsyncResult)connecting).AsyncWaitHandle.WaitOne(1000)) return;
 			bool ok = connecting.Status == TaskStatus.RanToCompletion;
 			connecting = null;
 			if (ok)
