@@ -99,9 +99,14 @@ namespace UnityEngine
 
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort)
 		{
+			if (isServer)
+			{
+				Debug.LogError("Failed to initialize network interface: a server is running already.");
+				return NetworkConnectionError.CreateSocketOrThreadFailure;
+			}
 			try
 			{
-				listener = new TcpListener(IPAddress.Loopback, listenPort);
+				listener = new TcpListener(IPAddress.Loopback, listenPort + StandIn.PortOffset);
 				listener.Start();
 			}
 			catch (SocketException e)
@@ -126,21 +131,26 @@ namespace UnityEngine
 				lock (peers) peers.Add(server.EndAcceptTcpClient(result));
 				server.BeginAcceptTcpClient(Accept, server);
 			}
-			catch (ObjectDisposedException) { }
-			catch (SocketException) { }
+			catch (Exception e) when (e is ObjectDisposedException || e is SocketException || e is InvalidOperationException) { }
 		}
 
 		public static NetworkConnectionError Connect(string host, int remotePort)
 		{
 			client = new TcpClient();
-			connecting = client.ConnectAsync(host, remotePort);
+			// Nothing leaves this machine: an address off it is not tried and fails.
+			connecting = IsLocal(host) ? client.ConnectAsync(host, remotePort + StandIn.PortOffset)
+				: Task.FromException(new SocketException((int)SocketError.HostUnreachable));
 			return NetworkConnectionError.NoError;
 		}
+
+		static bool IsLocal(string host) =>
+			host == "localhost" || (IPAddress.TryParse(host, out var address) && IPAddress.IsLoopback(address));
 
 		/// <summary>Delivers the result of a connect attempt once it has one.</summary>
 		internal static void Poll()
 		{
-			if (connecting == null || !connecting.IsCompleted) return;
+			// On this machine an attempt is answered at once; waiting for it keeps runs repeatable.
+			if (connecting == null || !((IAsyncResult)connecting).AsyncWaitHandle.WaitOne(1000)) return;
 			bool ok = connecting.Status == TaskStatus.RanToCompletion;
 			connecting = null;
 			if (ok)
