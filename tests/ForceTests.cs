@@ -8,13 +8,10 @@ using W = PlayerAttributes.WeaponStates;
 /// <summary>Forces, punt, slam, death, achievements and remote copies, in the tutorial level.</summary>
 public class ForceTests : GameTest
 {
-	/// <summary>Demo readings wander: the stream is stopped so that the readings stay as set, and
-	/// AttributeController's next sample (every 0.5 s) picks them up.</summary>
+	/// <summary>Readings held still; AttributeController's next sample (every 0.5 s) picks them up.</summary>
 	static void Reading(float attention, float meditation)
 	{
-		Driver.StopStream();
-		ThinkGearEx.attention = attention;
-		ThinkGearEx.meditation = meditation;
+		Readings(attention, meditation);
 		StandIn.Seconds(0.5f);
 	}
 
@@ -148,11 +145,13 @@ public class ForceTests : GameTest
 		StandIn.Frame();
 		var punt = StandIn.SentRPCs.Single(r => r.method == "ServerOnPunt");
 		Assert.Equal(block, punt.target);
-		Assert.True(new Vector3(0, 0, 37.5f) == (Vector3)punt.args[0]);
+		Vector3 away = block.transform.position - Model.position;
+		away.y = 0;
+		Assert.True(away.normalized * 37.5f == (Vector3)punt.args[0]);
 		Assert.Null(Player.selectedObject);
 		Assert.Equal(0, Player.chargeValue);
 		StandIn.Frame();
-		Assert.True(new Vector3(0, 0, 37.5f / 20) == block.rigidbody.velocity);
+		Assert.True(away.normalized * 37.5f / 20 == block.rigidbody.velocity);
 		Assert.DoesNotContain("Texture pow ring", StandIn.Screen);
 	}
 
