@@ -15,22 +15,6 @@ public class ForceTests : GameTest
 		StandIn.Seconds(0.5f);
 	}
 
-	static GameObject Point(string name)
-	{
-		var go = GameObject.Find(name);
-		Vector3 p = Camera.main.WorldToScreenPoint(go.collider.bounds.center);
-		StandIn.MoveMouse(p.x, p.y);
-		StandIn.Frame();
-		return go;
-	}
-
-	static GameObject Select(string name)
-	{
-		var go = Point(name);
-		Key(KeyCode.Mouse0);
-		return go;
-	}
-
 	static Transform Model => Player.character;
 	static float Flat(GameObject go) => new Vector2(go.transform.position.x - Model.position.x, go.transform.position.z - Model.position.z).magnitude;
 	static float Private(Component c, string field) => (float)c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c);

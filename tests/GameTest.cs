@@ -67,6 +67,23 @@ public abstract class GameTest : IDisposable
 		StandIn.Frame();
 	}
 
+	/// <summary>Moves the mouse onto the named object, as the console's point command does.</summary>
+	protected static GameObject Point(string name)
+	{
+		var go = GameObject.Find(name);
+		Vector3 p = Camera.main.WorldToScreenPoint(go.collider.bounds.center);
+		StandIn.MoveMouse(p.x, p.y);
+		StandIn.Frame();
+		return go;
+	}
+
+	protected static GameObject Select(string name)
+	{
+		var go = Point(name);
+		Key(KeyCode.Mouse0);
+		return go;
+	}
+
 	protected static bool Shows(string line) => StandIn.Screen.Contains(line);
 
 	/// <summary>From the headset menu in demo mode to the given menu level.</summary>

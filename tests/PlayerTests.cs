@@ -7,20 +7,6 @@ public class PlayerTests : GameTest
 	static GameObject Model => Player.character.gameObject;
 	static T Get<T>(GameObject go) where T : Component => go.GetComponent<T>();
 
-	static void PointAt(GameObject target)
-	{
-		Vector3 p = Camera.main.WorldToScreenPoint(target.collider.bounds.center);
-		StandIn.MoveMouse(p.x, p.y);
-		StandIn.Frame();
-	}
-
-	static void Select(GameObject target)
-	{
-		PointAt(target);
-		Key(KeyCode.Mouse0);
-		StandIn.Frame();
-	}
-
 	[Fact]
 	public void SpawnShowsTheLevelThenThePromptAndAKeyPlacesTheModelUnderItsPlayer()
 	{
@@ -87,11 +73,11 @@ public class PlayerTests : GameTest
 		var block = GameObject.Find("TutorialTrigger");
 		var plane = GameObject.Find("Selection Plane");
 		float alpha = block.renderer.material.color.a;
-		PointAt(block);
+		Point(block.name);
 		Assert.Equal(alpha + 0.2f, block.renderer.material.color.a, 3);
 
 		Key(KeyCode.Alpha1);
-		Select(block);
+		Select(block.name);
 		Assert.Equal(block, Player.selectedObject);
 		Assert.True(plane.renderer.enabled);
 		Assert.Equal(1, plane.transform.localScale.x * 6, 3);
@@ -115,8 +101,8 @@ public class PlayerTests : GameTest
 		StartTutorial();
 		GameObject first = GameObject.Find("TutorialTrigger"), second = GameObject.Find("Light Block");
 		float alpha = first.renderer.material.color.a;
-		Select(first);
-		Select(second);
+		Select(first.name);
+		Select(second.name);
 		StandIn.MoveMouse(512, 50);
 		StandIn.Frame();
 		Assert.Equal(second, Player.selectedObject);
@@ -129,7 +115,7 @@ public class PlayerTests : GameTest
 	{
 		StartTutorial();
 		var block = GameObject.Find("TutorialTrigger");
-		Select(block);
+		Select(block.name);
 		block.transform.position = new Vector3(0, 0.5f, 80);
 		StandIn.Frame();
 		Assert.Null(Player.selectedObject);

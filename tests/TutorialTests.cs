@@ -4,14 +4,6 @@ using Xunit;
 
 public class TutorialTests : GameTest
 {
-	static void Select(GameObject target)
-	{
-		Vector3 p = Camera.main.WorldToScreenPoint(target.collider.bounds.center);
-		StandIn.MoveMouse(p.x, p.y);
-		StandIn.Frame();
-		Key(KeyCode.Mouse0);
-	}
-
 	[Fact]
 	public void TheTutorialRunsFromTheFirstInfoboxThroughGateAndCrateToTheArena()
 	{
@@ -21,7 +13,7 @@ public class TutorialTests : GameTest
 		Assert.True(Shows("Label \"Moving objects\""));
 
 		// Push the tagged block into the gate.
-		Select(GameObject.Find("TutorialTrigger"));
+		Select("TutorialTrigger");
 		Click("Push");
 		StandIn.Seconds(6);
 		Assert.False(GameObject.Find("Gate"));
@@ -31,8 +23,7 @@ public class TutorialTests : GameTest
 		Assert.True(Shows("Label \"Burning\""));
 
 		// Burn the crate that the gate spawned.
-		var crate = GameObject.Find("Crate(Clone)");
-		Select(crate);
+		var crate = Select("Crate(Clone)");
 		Click("Push (on)");
 		Key(KeyCode.Alpha4);
 		Assert.Equal(PlayerAttributes.WeaponStates.FORCE_BURN, Player.activeWeapon);
