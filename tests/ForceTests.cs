@@ -42,7 +42,7 @@ public class ForceTests : GameTest
 		StandIn.Seconds(1);
 		Assert.True(Flat(block) < before - 1);
 		Assert.Equal((1, 90), (Player.eSenseType, Player.eSenseValue));
-		Assert.Contains("Texture attention meter", StandIn.Screen);
+		Assert.NotNull(Drawn("attention meter"));
 		Assert.InRange(Private(GameObject.Find("HUD").GetComponent<CartoonForceMeter>(), "lerpedESense"), 40, 90);
 
 		Key(KeyCode.Alpha1);
@@ -57,7 +57,7 @@ public class ForceTests : GameTest
 		Assert.Equal(W.BURN, Player.activeWeapon);
 		StandIn.Seconds(0.5f);
 		Assert.Equal((2, 30), (Player.eSenseType, Player.eSenseValue));
-		Assert.Contains("Texture meditation meter", StandIn.Screen);
+		Assert.NotNull(Drawn("meditation meter"));
 		int total = heat.total;
 		StandIn.Frames(5);
 		Assert.Equal(total + 5 * 30, heat.total);
@@ -122,8 +122,8 @@ public class ForceTests : GameTest
 		Assert.Equal(block, Player.selectedObject);
 		StandIn.Seconds(2);
 		Near(50, Player.chargeValue);
-		Assert.Contains("Texture pow ring", StandIn.Screen);
-		Assert.Contains("Texture pow fill", StandIn.Screen);
+		Assert.NotNull(Drawn("pow ring"));
+		Assert.NotNull(Drawn("pow fill"));
 
 		StandIn.Release(KeyCode.Mouse0);
 		StandIn.Frame();
@@ -136,7 +136,7 @@ public class ForceTests : GameTest
 		Assert.Equal(0, Player.chargeValue);
 		StandIn.Frame();
 		Assert.True(away.normalized * 37.5f / 20 == block.rigidbody.velocity);
-		Assert.DoesNotContain("Texture pow ring", StandIn.Screen);
+		Assert.Null(Drawn("pow ring"));
 	}
 
 	[Fact]
@@ -181,13 +181,13 @@ public class ForceTests : GameTest
 		Assert.True(model.position.x < 0 && model.position.z < 0);
 		Assert.Equal("damage", StandIn.OneShots(model.audio).Single().name);
 		var label = GameObject.Find("Damage Label(Clone)");
-		Assert.Equal(((int)damage).ToString(), label.GetComponent<TextMesh>().text);
-		Assert.True(label.renderer.enabled);
+		Assert.True(Shows("Text \"" + (int)damage + "\""));
 		float y = label.transform.position.y;
 		StandIn.Seconds(1.5f);
 		Assert.InRange(label.transform.position.y - y, 0.7f, 0.8f);
 		Assert.InRange(label.GetComponent<TextMesh>().font.material.color.a, 0.4f, 0.6f);
-		Near(Player.health, Private(GameObject.Find("HUD").GetComponent<CartoonHealthMeter>(), "lerpedHealth"), 1);
+		// The health bar's full height is 267 px scaled by 0.65.
+		Near(173 * Player.health / 100, Drawn("health meter bar").Value.height, 1);
 		StandIn.Seconds(0.6f);
 		Assert.False(label);
 	}
@@ -262,7 +262,7 @@ public class ForceTests : GameTest
 		Assert.Equal(0, Count("Death Sound(Clone)"));
 		Assert.Equal(PlayerAttributes.PlayerStates.DEAD, Player.state);
 		Assert.Contains("Label \"You are dead.\"", StandIn.Screen);
-		Assert.DoesNotContain("Texture health meter", StandIn.Screen);
+		Assert.Null(Drawn("health meter"));
 		Assert.Single(StandIn.SentRPCs, r => r.method == "PlayerDiedRPC");
 
 		Key(KeyCode.Space);
@@ -271,7 +271,7 @@ public class ForceTests : GameTest
 		Assert.Equal(100, Player.health);
 		Assert.True(Model && Model != model);
 		Assert.DoesNotContain("Label \"You are dead.\"", StandIn.Screen);
-		Assert.Contains("Texture health meter", StandIn.Screen);
+		Assert.NotNull(Drawn("health meter"));
 		Assert.Empty(StandIn.Errors);
 	}
 

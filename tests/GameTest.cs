@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -85,6 +86,14 @@ public abstract class GameTest : IDisposable
 	}
 
 	protected static bool Shows(string line) => StandIn.Screen.Contains(line);
+
+	/// <summary>The rect, in whole pixels, that the named texture is drawn in on the screen, else null.</summary>
+	protected static Rect? Drawn(string texture)
+	{
+		var at = StandIn.Screen.Select(line => Regex.Match(line, "^Texture " + Regex.Escape(texture) + @" (\d+)x(\d+) at (-?\d+),(-?\d+)$"))
+			.FirstOrDefault(m => m.Success)?.Groups;
+		return at == null ? null : new Rect(int.Parse(at[3].Value), int.Parse(at[4].Value), int.Parse(at[1].Value), int.Parse(at[2].Value));
+	}
 
 	/// <summary>From the headset menu in demo mode to the given menu level.</summary>
 	protected void StartDemo()

@@ -80,7 +80,7 @@ public class MenuTests : GameTest
 		Click("Credits");
 		StandIn.Frame();
 		Assert.True(Shows("Label \"Credits\""));
-		Assert.True(Shows("Texture credits overlay"));
+		Assert.True(Drawn("credits overlay") != null);
 		// The credits lie on top of the menu and use the click, so the menu behind doesn't react.
 		Click("Multiplayer");
 		StandIn.Frame();
@@ -274,7 +274,7 @@ public class MenuTests : GameTest
 		StartTutorial();
 		Assert.False(Shows("Button \"Main menu\""));
 		Key(KeyCode.Escape);
-		Assert.True(Shows("Texture escape overlay"));
+		Assert.True(Drawn("escape overlay") != null);
 		Assert.True(Shows("Button \"Main menu\""));
 		Assert.False(Shows("Label \"QuickLoader\""));
 		Key(KeyCode.Escape);

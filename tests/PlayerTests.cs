@@ -14,7 +14,7 @@ public class PlayerTests : GameTest
 		Assert.True(Shows("Label \"Tutorial\""));
 		StandIn.Seconds(1.6f);
 		Assert.True(Shows("Label \"Press any key to spawn.\""));
-		Assert.True(Shows("Texture attention meter") && Shows("Texture health meter"));
+		Assert.True(Drawn("attention meter") != null && Drawn("health meter") != null);
 
 		Key(KeyCode.Space);
 		StandIn.Seconds(0.3f);

@@ -126,6 +126,8 @@ namespace UnityEngine
 					if (c is GUIText text && text.enabled) Add("GUIText " + Quote(text.text));
 					if (c is GUITexture texture && texture.enabled) Add("GUITexture " + Name(texture.texture));
 				}
+			foreach (var go in Scene.objects.Where(g => g.active && g.renderer && g.renderer.enabled).ToList())
+				foreach (var mesh in go.components.OfType<TextMesh>()) Add("Text " + Quote(mesh.text));
 			if (click != null && !clicked)
 				StandIn.Output.WriteLine(Event.current.type == EventType.Used ? "note: the GUI on top took the click on \"" + click + "\""
 					: "note: no control \"" + click + "\" on the screen");
@@ -134,7 +136,10 @@ namespace UnityEngine
 		}
 
 		public static void Label(Rect position, string text) => Add("Label " + Quote(text));
-		public static void DrawTexture(Rect position, Texture image) => Add("Texture " + Name(image));
+		/// <summary>The texture's line carries the drawn rect in whole pixels: size, then place.</summary>
+		public static void DrawTexture(Rect position, Texture image) =>
+			Add("Texture " + Name(image) + " " + Mathf.RoundToInt(position.width) + "x" + Mathf.RoundToInt(position.height)
+				+ " at " + Mathf.RoundToInt(position.x) + "," + Mathf.RoundToInt(position.y));
 	}
 
 	public static class GUILayout
