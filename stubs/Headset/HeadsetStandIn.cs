@@ -59,8 +59,6 @@ namespace Headset
         /// <summary>Number of packets written so far (by the stream and by Send).</summary>
         public int PacketsSent { get; private set; }
 
-        public bool IsRunning => thread != null;
-
         public HeadsetStandIn(int attention = 0, int meditation = 0, int signal = 200)
         {
             this.attention = attention;

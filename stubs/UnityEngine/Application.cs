@@ -11,13 +11,11 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static int loadedLevel { get; internal set; }
 		public static string loadedLevelName { get; internal set; } = "";
 		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 		public static string persistentDataPath => StandIn.DataPath;
 		internal static bool quit;
 
-		public static void LoadLevel(int index) => Scene.levelToLoad = index;
 		public static void LoadLevel(string name)
 		{
 			foreach (var level in Scene.levels)

@@ -13,8 +13,6 @@ namespace UnityScript.Lang
         readonly ArrayList items = new ArrayList();
 
         public void Add(object value) { items.Add(value); }
-        public int length => items.Count;
-        public object this[int index] { get => items[index]; set => items[index] = value; }
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 }

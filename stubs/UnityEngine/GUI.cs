@@ -168,7 +168,6 @@ namespace UnityEngine
 			GUI.Add("Button \"" + (text ?? "").Trim() + "\"");
 			return GUI.Clicked(text);
 		}
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => Button(text);
 		public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) => Button(GUI.Name(image));
 
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options)

@@ -1,7 +1,8 @@
 // Stand-in for the game engine's API: networking, plain and in one process. A server listens on a
 // TCP port of this machine and a client's connect is a real TCP attempt, so other runs can see
 // them; RPCs reach the components of this process only (a second peer's copies are not kept in
-// step). The master server is a small file of registered hosts shared by the runs on this machine.
+// step). The master server is a small file of registered hosts and their player counts, shared
+// by the runs on this machine.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -29,11 +30,7 @@ namespace UnityEngine
 		public override string ToString() => id.ToString();
 	}
 
-	public struct NetworkMessageInfo
-	{
-		public NetworkPlayer sender;
-		public double timestamp;
-	}
+	public struct NetworkMessageInfo { }
 
 	public class NetworkView : Behaviour
 	{
@@ -146,9 +143,11 @@ namespace UnityEngine
 		static bool IsLocal(string host) =>
 			host == "localhost" || (IPAddress.TryParse(host, out var address) && IPAddress.IsLoopback(address));
 
-		/// <summary>Delivers the result of a connect attempt once it has one.</summary>
+		/// <summary>Keeps the server's player count on the master server, and delivers the result of a
+		/// connect attempt once it has one.</summary>
 		internal static void Poll()
 		{
+			if (isServer) MasterServer.Count(Players());
 			// On this machine an attempt is answered at once; waiting for it keeps runs repeatable.
 			if (connecting == null || !((IAsyncResult)connecting).AsyncWaitHandle.WaitOne(1000)) return;
 			bool ok = connecting.Status == TaskStatus.RanToCompletion;
@@ -163,6 +162,20 @@ namespace UnityEngine
 				client.Dispose();
 				client = null;
 				Broadcast("OnFailedToConnect", NetworkConnectionError.ConnectionFailed);
+			}
+		}
+
+		/// <summary>The server itself and the clients it holds, once the closed connections are dropped.</summary>
+		internal static int Players()
+		{
+			lock (peers)
+			{
+				foreach (var p in peers.Where(p => p.Client.Poll(0, SelectMode.SelectRead) && p.Client.Available == 0).ToList())
+				{
+					p.Dispose();
+					peers.Remove(p);
+				}
+				return 1 + peers.Count;
 			}
 		}
 
@@ -197,7 +210,7 @@ namespace UnityEngine
 				root = go;
 				foreach (var view in go.GetComponentsInChildren(typeof(NetworkView))) ((NetworkView)view).owner = owner;
 			});
-			root.SendMessage("OnNetworkInstantiate", new NetworkMessageInfo { sender = owner, timestamp = Time.time }, SendMessageOptions.DontRequireReceiver);
+			root.SendMessage("OnNetworkInstantiate", new NetworkMessageInfo(), SendMessageOptions.DontRequireReceiver);
 			return copy;
 		}
 
@@ -219,7 +232,8 @@ namespace UnityEngine
 	public static class MasterServer
 	{
 		static HostData[] hosts = new HostData[0];
-		static string registered;
+		// The registered host's fields, and its line in the file with the player count.
+		static string host, registered;
 		static string File => StandIn.MasterServerFile;
 
 		static List<string> Lines() => System.IO.File.Exists(File) ? System.IO.File.ReadAllLines(File).ToList() : new List<string>();
@@ -235,8 +249,16 @@ namespace UnityEngine
 		public static void RegisterHost(string gameTypeName, string gameName, string comment)
 		{
 			UnregisterHost();
-			registered = string.Join("\t", Environment.ProcessId, gameTypeName, gameName, comment, Network.serverPort, Network.playerLimit);
-			var lines = Lines();
+			host = string.Join("\t", Environment.ProcessId, gameTypeName, gameName, comment, Network.serverPort, Network.playerLimit);
+			Count(Network.Players());
+		}
+
+		/// <summary>Writes the registered host's line when its player count has changed.</summary>
+		internal static void Count(int players)
+		{
+			if (host == null || registered == host + "\t" + players) return;
+			var lines = Lines().Where(l => l != registered).ToList();
+			registered = host + "\t" + players;
 			lines.Add(registered);
 			Write(lines);
 		}
@@ -245,12 +267,12 @@ namespace UnityEngine
 		{
 			if (registered == null) return;
 			Write(Lines().Where(l => l != registered).ToList());
-			registered = null;
+			host = registered = null;
 		}
 
 		public static void RequestHostList(string gameTypeName) =>
 			hosts = Lines().Where(Alive).Select(l => l.Split('\t')).Where(f => f[1] == gameTypeName)
-				.Select(f => new HostData { gameType = f[1], gameName = f[2], comment = f[3], port = int.Parse(f[4]), playerLimit = int.Parse(f[5]), connectedPlayers = 1, ip = new[] { "127.0.0.1" } })
+				.Select(f => new HostData { gameType = f[1], gameName = f[2], comment = f[3], port = int.Parse(f[4]), playerLimit = int.Parse(f[5]), connectedPlayers = int.Parse(f[6]), ip = new[] { "127.0.0.1" } })
 				.ToArray();
 
 		public static HostData[] PollHostList() => hosts;

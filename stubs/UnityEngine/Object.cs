@@ -72,7 +72,6 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
-		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 		public AudioSource audio => gameObject.audio;
 		public Renderer renderer => gameObject.renderer;
 		public Rigidbody rigidbody => gameObject.rigidbody;
@@ -83,10 +82,8 @@ namespace UnityEngine
 		public bool CompareTag(string tag) => gameObject.CompareTag(tag);
 		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
-		public Component[] GetComponents(Type type) => gameObject.GetComponents(type);
 		public Component GetComponentInChildren(Type type) => gameObject.GetComponentInChildren(type);
 		public Component[] GetComponentsInChildren(Type type) => gameObject.GetComponentsInChildren(type);
-		public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
 		public void SendMessage(string methodName, SendMessageOptions options) => gameObject.SendMessage(methodName, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) =>

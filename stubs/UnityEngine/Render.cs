@@ -163,10 +163,7 @@ namespace UnityEngine
 
 	public enum WrapMode { Default, Once, Loop, PingPong, ClampForever }
 
-	public class AnimationClip : Object
-	{
-		public float length = 1;
-	}
+	public class AnimationClip : Object { }
 
 	public class AnimationState
 	{
@@ -176,8 +173,7 @@ namespace UnityEngine
 		public WrapMode wrapMode;
 		public float normalizedSpeed = 1, weight;
 		public bool enabled;
-		internal List<Transform> mixingTransforms = new List<Transform>();
-		public void AddMixingTransform(Transform mix) => mixingTransforms.Add(mix);
+		public void AddMixingTransform(Transform mix) { }
 	}
 
 	/// <summary>Keeps the animation states by name; the playing ones are enabled with their weight.</summary>

@@ -100,7 +100,6 @@ namespace UnityEngine
 			}
 			foreach (var go in objects.Where(g => g.transform.parent == null && !g.kept).ToList())
 				DestroyNow(go);
-			Application.loadedLevel = index;
 			Application.loadedLevelName = level.name;
 			int before = objects.Count;
 			buildingLevel++;

@@ -72,7 +72,6 @@ namespace UnityEngine
 			GUI.click = null;
 			GUI.typed = null;
 			Application.quit = false;
-			Application.loadedLevel = 0;
 			Application.loadedLevelName = "";
 			Time.time = 0;
 		}
