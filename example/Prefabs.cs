@@ -148,7 +148,7 @@ namespace Example
 		static Transform MakeDeathSound()
 		{
 			var go = new GameObject("Death Sound");
-			Add<AudioSource>(go).clip = Clip("die", 2);
+			Add<AudioSource>(go);
 			Add<OneShotAudioDestructor>(go);
 			return go.transform;
 		}

@@ -43,6 +43,7 @@ public class CartoonForceMeter : MonoBehaviour {
 	}
 	
 	public void Update() {
+		if (!attributes) return;
 		
 		// Eases toward eSenseValue over about 0.9 s. Unlike health, the value is not clamped.
 		lerpedESense = Mathf.SmoothDamp(lerpedESense, attributes.eSenseValue, ref eSenseVelocity, 0.9f);
@@ -60,6 +61,7 @@ public class CartoonForceMeter : MonoBehaviour {
 	}
 
 	public void OnGUI() {
+		if (!attributes) return;
 		// Dimmed to 30% alpha unless transformed. GUI.color is not reset here.
 		if (attributes.state != PlayerAttributes.PlayerStates.TRANSFORMED)
 			GUI.color = new Color(1,1,1,0.3f);

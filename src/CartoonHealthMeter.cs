@@ -39,6 +39,7 @@ public class CartoonHealthMeter : MonoBehaviour {
 	}
 	
 	public void Update() {
+		if (!attributes) return;
 		// A short 0.2 s ease. The clamp keeps overshoot or negative health from drawing the bar
 		// outside the frame.
 		lerpedHealth = Mathf.SmoothDamp(lerpedHealth, attributes.health, ref healthVelocity, 0.2f);
@@ -46,6 +47,7 @@ public class CartoonHealthMeter : MonoBehaviour {
 	}
 	
 	public void OnGUI() {
+		if (!attributes) return;
 		if (attributes.state != PlayerAttributes.PlayerStates.TRANSFORMED)
 			GUI.color = new Color(1,1,1,0.3f);
 		if (attributes.state != PlayerAttributes.PlayerStates.DEAD) {

@@ -24,7 +24,7 @@ public class DamageLabel : MonoBehaviour {
 		textMesh = (TextMesh)GetComponent(typeof(TextMesh));
 		meshRenderer = (MeshRenderer)GetComponent(typeof(MeshRenderer));
 		
-		textMesh.font.material.color = Color.red;
+		meshRenderer.material.color = Color.red;
 		
 		meshRenderer.enabled = false;
 		
@@ -50,7 +50,7 @@ public class DamageLabel : MonoBehaviour {
 			// s and goes from red to clear between 1 s and 2 s.
 			if (Time.time > activationTime + (disappearDuration - fadeDuration)) {
 				float colorT = (Time.time - activationTime - (disappearDuration - fadeDuration)) / fadeDuration;
-				textMesh.font.material.color = Color.Lerp(Color.red, Color.clear, colorT);
+				meshRenderer.material.color = Color.Lerp(Color.red, Color.clear, colorT);
 			}
 		} else {
 			Destroy(gameObject);

@@ -6,7 +6,7 @@ public class FindModelParent : MonoBehaviour {
 
     public void FindParent(NetworkPlayer owner) {
         // Buffered, so players who join later also parent this model.
-        networkView.RPC("FindParentRPC", RPCMode.AllBuffered, Network.player);
+        networkView.RPC("FindParentRPC", RPCMode.AllBuffered, owner);
     }
 
     [RPC]

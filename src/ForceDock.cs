@@ -52,6 +52,7 @@ public class ForceDock : MonoBehaviour {
 	}
 	
 	public void OnGUI() {
+		if (!attributes) return;
 		GUI.depth = 0;
 		GUI.skin = skin;
 		

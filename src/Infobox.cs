@@ -85,6 +85,7 @@ public class Infobox : MonoBehaviour {
 			counter += Time.deltaTime;
 			yield return null;
 		}
+		displayColor.a = endValue;
 		
 		yield break;
 	}

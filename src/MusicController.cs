@@ -19,6 +19,7 @@ public class MusicController : MonoBehaviour
             this.audio.Stop();
             this.audio.volume = gameMusicVolume;
             // gameMusic needs one slot per arena level; an empty slot leaves the music stopped.
+            this.audio.clip = null;
             if (gameMusic[level - numMenus - numTutorials])
             {
                 this.audio.clip = gameMusic[level - numMenus - numTutorials];

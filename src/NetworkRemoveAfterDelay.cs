@@ -18,7 +18,7 @@ public class NetworkRemoveAfterDelay : MonoBehaviour
 	private Component[] renderers;
 	private Shader alphaShader;
 
-	public NetworkRemoveAfterDelay() : base()
+	public virtual void Awake()
 	{
 		// This shader is swapped in before fading so that alpha changes on the material become
 		// visible.

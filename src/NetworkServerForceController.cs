@@ -52,6 +52,7 @@ public class NetworkServerForceController : MonoBehaviour
         {
             if (attribute && attribute.character && attribute.state == PlayerAttributes.PlayerStates.ATTACHED)
             {
+                fireShouldBurn = 0;
                 character = attribute.character;
                 eSense = attribute.eSenseValue;
                 selectedObject = attribute.selectedObject;

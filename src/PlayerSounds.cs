@@ -37,16 +37,16 @@ public class PlayerSounds : MonoBehaviour {
 				audio.Stop();
 			
 			if (!audio.isPlaying) {
-				audio.Play();
 				audio.clip = this.walk;
+				audio.Play();
 			}
 		} else if (movement == MovementState.running) {
 			if (audio.isPlaying && audio.clip != this.run)
 				audio.Stop();
 			
 			if (!audio.isPlaying) {
-				audio.Play();
 				audio.clip = this.run;
+				audio.Play();
 			}
 		} else if (movement == MovementState.in_air) {
 			if (audio.isPlaying)
@@ -70,6 +70,7 @@ public class PlayerSounds : MonoBehaviour {
 			// source.
 			Transform clone = Instantiate(this.deathAudio, transform.position, Quaternion.identity) as Transform;
 			clone.audio.clip = this.die;
+			clone.audio.Play();
 		}
 	}
 }

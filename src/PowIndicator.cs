@@ -28,7 +28,7 @@ public class PowIndicator : MonoBehaviour {
 	}
 	
 	public void OnGUI() {
-		if(attributes.state != PlayerAttributes.PlayerStates.Normal &&  attributes.activeWeapon == PlayerAttributes.WeaponStates.Lifter && attributes.selectedObject) {
+		if(attributes && attributes.state != PlayerAttributes.PlayerStates.Normal &&  attributes.activeWeapon == PlayerAttributes.WeaponStates.Lifter && attributes.selectedObject) {
 			GameObject selObj = attributes.selectedObject;
 			
 			float distance = Vector3.Distance(selObj.transform.position, Camera.main.transform.position);

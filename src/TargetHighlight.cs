@@ -119,9 +119,9 @@ public class TargetHighlight : MonoBehaviour {
 				// required.
 				selectionPlane.transform.position = center + Vector3.up * Terrain.activeTerrain.SampleHeight(center);
 			
-				// A selection switched without a deselect still sends the deselect/select pair to
-				// listeners.
-				if(prevSelectedObject != selectedObject) {
+				// A selection switched from another without a deselect still sends the
+				// deselect/select pair to listeners.
+				if(prevSelectedObject && prevSelectedObject != selectedObject) {
 					SendMessage("OnPlayerDeselectedObject", null, SendMessageOptions.DontRequireReceiver);
 					SendMessage("OnPlayerSelectedObject", selectedObject.transform, SendMessageOptions.DontRequireReceiver);
 				}
@@ -150,6 +150,7 @@ public class TargetHighlight : MonoBehaviour {
 		// Stops Update and LateUpdate until OnPlayerSpawned enables the component again.
 		enabled = false;
 		
+		if(networkView.isMine) DeselectObject();
 		selectionPlane.renderer.enabled = false;
 		playerAttributes.selectedObject = null;
 	}

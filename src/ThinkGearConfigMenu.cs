@@ -75,8 +75,8 @@ public class ThinkGearConfigMenu : MonoBehaviour {
 					comPortIndex = comPortName.Substring(3);
 				}else
 					comPortName = comPort;
-				// The untrimmed string is stored, and Awake reads it back next run.
-				PlayerPrefs.SetString("COM Port", comPort);
+				// On Windows the bare number is stored, which Awake reads back next run.
+				PlayerPrefs.SetString("COM Port", Application.platform == RuntimePlatform.WindowsPlayer ? comPortIndex : comPort);
 			}
 		}
 		guiEnabled = !thinkGearClient.isHeadsetInitialized();
@@ -267,7 +267,7 @@ public class ThinkGearConfigMenu : MonoBehaviour {
 					}else
 						comPortName = comPort;
 					// Port, baud and firmware are persisted only after a successful connection.
-					PlayerPrefs.SetString("COM Port", comPort);
+					PlayerPrefs.SetString("COM Port", Application.platform == RuntimePlatform.WindowsPlayer ? comPortIndex : comPort);
 					PlayerPrefs.SetInt("Baud Rate", baudRateIndex);
 					PlayerPrefs.SetInt("Firmware Version", firmwareVersionIndex);
 				}

@@ -143,14 +143,14 @@ public class ThirdPersonController : MonoBehaviour
             float curSmooth = speedSmoothing * Time.deltaTime;
             // Clamped to 1 so diagonal input is no faster than straight input.
             float targetSpeed = Mathf.Min(targetDirection.magnitude, 1.0f);
-            // Holding "Run" targets walkSpeed; otherwise the target is runSpeed.
+            // Holding "Run" targets runSpeed; otherwise the target is walkSpeed.
             if (Input.GetButton("Run"))
             {
-                targetSpeed *= walkSpeed;
+                targetSpeed *= runSpeed;
             }
             else
             {
-                targetSpeed *= runSpeed;
+                targetSpeed *= walkSpeed;
             }
             // The step is speedSmoothing * deltaTime. For example, 10 * 0.016 closes 16% of the
             // gap each frame.

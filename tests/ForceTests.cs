@@ -61,6 +61,12 @@ public class ForceTests : GameTest
 		int total = heat.total;
 		StandIn.Frames(5);
 		Assert.Equal(total + 5 * 30, heat.total);
+		// Another player pulling the heavy block in the same steps burns nothing.
+		var other = ((Transform)StandIn.InstantiateRemote(Prefabs.Player, Vector3.zero, Quaternion.identity, 1)).GetComponent<PlayerAttributes>();
+		var heavy = GameObject.Find("Heavy Block").AddComponent<Heat>();
+		(other.character, other.selectedObject, other.activeWeapon, other.state) = (other.transform, heavy.gameObject, W.PULL, PlayerAttributes.PlayerStates.ATTACHED);
+		StandIn.Seconds(1);
+		Assert.Equal(0, heavy.total);
 		Assert.True(sliding == block.rigidbody.velocity);
 		Click("Burn (on)");
 		Assert.Equal(W.NONE, Player.activeWeapon);
@@ -185,7 +191,8 @@ public class ForceTests : GameTest
 		float y = label.transform.position.y;
 		StandIn.Seconds(1.5f);
 		Assert.InRange(label.transform.position.y - y, 0.7f, 0.8f);
-		Assert.InRange(label.GetComponent<TextMesh>().font.material.color.a, 0.4f, 0.6f);
+		Assert.InRange(label.renderer.material.color.a, 0.4f, 0.6f);
+		Assert.Equal(Color.white, label.GetComponent<TextMesh>().font.material.color);
 		// The health bar's full height is 267 px scaled by 0.65.
 		Near(173 * Player.health / 100, Drawn("health meter bar").Value.height, 1);
 		StandIn.Seconds(0.6f);
@@ -233,7 +240,7 @@ public class ForceTests : GameTest
 		Assert.True(Player.health <= 0);
 		Assert.Single(StandIn.SentRPCs, r => r.method == "PlayerDiedRPC");
 		Assert.Equal(1, Count("Death Sound(Clone)"));
-		Assert.True(GameObject.Find("Death Sound(Clone)").audio.isPlaying);
+		Assert.Equal("die", StandIn.Playing(GameObject.Find("Death Sound(Clone)").audio).name);
 		Assert.Null(Player.selectedObject);
 		Assert.Equal(0, Count("Pull Lasso(Clone)"));
 		Assert.False(GameObject.Find("Selection Plane").renderer.enabled);
@@ -346,13 +353,13 @@ public class ForceTests : GameTest
 		Assert.False(model.GetComponent<PlayerAnimation>().enabled);
 		Assert.False(model.GetComponent<PlayerSounds>().enabled);
 
-		// What the network would bring: the other player's attributes and its FindParent RPC.
+		// What the network would bring: the other player's attributes and its FindParent call.
 		var attributes = player.GetComponent<PlayerAttributes>();
 		NetworkPlayer other = player.networkView.owner;
 		attributes.player = other;
 		attributes.playerName = "Bob";
 		attributes.playerColor = Color.red;
-		model.SendMessage("FindParentRPC", other);
+		model.SendMessage("FindParent", other);
 		StandIn.Seconds(0.3f);
 		Assert.Equal(player, model.parent);
 		var label = GameObject.Find("Name Label(Clone)");

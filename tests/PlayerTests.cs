@@ -39,16 +39,17 @@ public class PlayerTests : GameTest
 
 		StandIn.Hold(KeyCode.W);
 		StandIn.Seconds(1);
-		Assert.Equal(MovementState.running, controller.movement);
-		Assert.True(animation.IsPlaying("run"));
-		Assert.True(Model.audio.isPlaying && Model.audio.clip.name == "footsteps run");
-		Assert.True(Get<KinematicsAttributes>(Model).velocity.z > 5);
-		Assert.True(Model.transform.position.z > 3);
+		Assert.Equal(MovementState.walking, controller.movement);
+		Assert.True(animation.IsPlaying("walk") && StandIn.Playing(Model.audio).name == "footsteps walk");
+		Assert.InRange(Get<KinematicsAttributes>(Model).velocity.z, 2.5f, 3);
 
 		StandIn.Hold(KeyCode.LeftShift);
 		StandIn.Seconds(1);
-		Assert.Equal(MovementState.walking, controller.movement);
-		Assert.True(animation.IsPlaying("walk") && Model.audio.clip.name == "footsteps walk");
+		Assert.Equal(MovementState.running, controller.movement);
+		Assert.True(animation.IsPlaying("run"));
+		Assert.True(StandIn.Playing(Model.audio).name == "footsteps run");
+		Assert.True(Get<KinematicsAttributes>(Model).velocity.z > 5);
+		Assert.True(Model.transform.position.z > 3);
 
 		StandIn.Release(KeyCode.W);
 		StandIn.Release(KeyCode.LeftShift);

@@ -35,8 +35,9 @@ public class TutorialTests : GameTest
 		Assert.False(crate);
 		Assert.True(Shows("Label \"To the arena\""));
 
-		// Walk into the exit portal.
+		// Run into the exit portal.
 		StandIn.Hold(KeyCode.W);
+		StandIn.Hold(KeyCode.LeftShift);
 		StandIn.Seconds(6);
 		Assert.Equal("Arena Park", Application.loadedLevelName);
 		Assert.True(Network.isServer);

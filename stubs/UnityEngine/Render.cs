@@ -148,11 +148,13 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public float volume = 1, rolloffFactor = 1;
 		[NonSerialized] float playedAt = float.NaN;
+		[NonSerialized] internal AudioClip played;
 		[NonSerialized] internal List<AudioClip> oneShots = new List<AudioClip>();
 
-		public bool isPlaying => clip && !float.IsNaN(playedAt) && (loop || Time.time < playedAt + clip.length);
+		/// <summary>Play sounds the clip that the source holds then, until Stop or its end.</summary>
+		public bool isPlaying => played && !float.IsNaN(playedAt) && (loop || Time.time < playedAt + played.length);
 
-		public void Play() => playedAt = Time.time;
+		public void Play() => (played, playedAt) = (clip, Time.time);
 		public void Stop() => playedAt = float.NaN;
 		public void PlayOneShot(AudioClip clip) => oneShots.Add(clip);
 		internal void Awake()

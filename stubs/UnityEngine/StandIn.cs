@@ -41,6 +41,8 @@ namespace UnityEngine
 			Network.sent.Select(s => (s.view.gameObject, s.name, s.args));
 
 		public static IReadOnlyList<AudioClip> OneShots(AudioSource source) => source.oneShots;
+		/// <summary>The clip that the source sounds now, else null.</summary>
+		public static AudioClip Playing(AudioSource source) => source.isPlaying ? source.played : null;
 
 		public static void Frame() => Scene.Frame();
 		public static void Frames(int count)
