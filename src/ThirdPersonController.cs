@@ -44,12 +44,12 @@ public class ThirdPersonController : MonoBehaviour
     bool movingBack = false;
     bool isMoving = false;
     float walkTimeStart = 0f;
-    float lastJumpButtonTime = -(float)10;
-    float lastJumpTime = -(float)1;
+    float lastJumpButtonTime = -10f;
+    float lastJumpTime = -1f;
     Vector3 wallJumpContactNormal;
     float wallJumpContactNormalHeight;
     float lastJumpStartHeight = 0f;
-    float touchWallJumpTime = -(float)1;
+    float touchWallJumpTime = -1f;
     Vector3 inAirVelocity = Vector3.zero;
     float lastGroundedTime = 0f;
     float lean = 0f;
@@ -67,12 +67,12 @@ public class ThirdPersonController : MonoBehaviour
 
     public void Start()
     {
-        controller = (CharacterController)((Component)this).GetComponent(typeof(CharacterController));
+        controller = (CharacterController)GetComponent(typeof(CharacterController));
     }
 
     public void OnModelInitialized()
     {
-        playerController = (PlayerStateController)((Component)((Component)transform.parent).GetComponent(typeof(PlayerStateController)));
+        playerController = (PlayerStateController)transform.parent.GetComponent(typeof(PlayerStateController));
     }
 
     public void HidePlayer()
@@ -91,15 +91,14 @@ public class ThirdPersonController : MonoBehaviour
 
     public void UpdateSmoothedMovementDirection()
     {
-        ThirdPersonController thirdPersonController = this;
         Transform cameraTransform = Camera.main.transform;
-        bool grounded = thirdPersonController.IsGrounded();
+        bool grounded = IsGrounded();
         Vector3 forward = cameraTransform.TransformDirection(Vector3.forward);
         forward.y = 0;
         forward = forward.normalized;
         // This is forward rotated 90 degrees about Y. For example, forward (0,0,1) gives right
         // (1,0,0).
-        Vector3 right = new Vector3(forward.z, (float)0, forward.x * -1);
+        Vector3 right = new Vector3(forward.z, 0, -forward.x);
         float v = Input.GetAxisRaw("Vertical");
         float h = Input.GetAxisRaw("Horizontal");
         if (v < -0.2f)
@@ -111,13 +110,7 @@ public class ThirdPersonController : MonoBehaviour
             movingBack = false;
         }
         bool wasMoving = isMoving;
-        ThirdPersonController thirdPersonController_1 = this;
-        bool nowMoving;
-        if (!(nowMoving = Mathf.Abs(h) > 0.1f))
-        {
-            nowMoving = Mathf.Abs(v) > 0.1f;
-        }
-        thirdPersonController_1.isMoving = nowMoving;
+        isMoving = Mathf.Abs(h) > 0.1f || Mathf.Abs(v) > 0.1f;
         Vector3 targetDirection = h * right + v * forward;
         if (grounded)
         {
@@ -130,13 +123,13 @@ public class ThirdPersonController : MonoBehaviour
             {
                 // Below 90% of walkSpeed the direction snaps to the input. Above that it turns at
                 // rotateSpeed degrees per second. grounded is always true in this branch.
-                if (moveSpeed < walkSpeed * 0.9f && grounded != false)
+                if (moveSpeed < walkSpeed * 0.9f && grounded)
                 {
                     moveDirection = targetDirection.normalized;
                 }
                 else
                 {
-                    moveDirection = Vector3.RotateTowards(moveDirection, targetDirection, rotateSpeed * Mathf.Deg2Rad * Time.deltaTime, (float)1000);
+                    moveDirection = Vector3.RotateTowards(moveDirection, targetDirection, rotateSpeed * Mathf.Deg2Rad * Time.deltaTime, 1000);
                     moveDirection = moveDirection.normalized;
                 }
             }
@@ -173,7 +166,7 @@ public class ThirdPersonController : MonoBehaviour
                 inAirVelocity += targetDirection.normalized * Time.deltaTime * inAirControlAcceleration;
             }
         }
-        if (!thirdPersonController.IsJumping())
+        if (!IsJumping())
         {
             // Speeds above runSpeed + 0.1 match no branch and leave movement unchanged.
             if (!(moveSpeed > 0.1f))
@@ -197,16 +190,15 @@ public class ThirdPersonController : MonoBehaviour
 
     public void ApplyJumping()
     {
-        ThirdPersonController thirdPersonController = this;
         // Blocks a new jump within jumpRepeatTime (0.05s) of the last one.
         if (lastJumpTime + jumpRepeatTime > Time.time)
             return;
-        if (thirdPersonController.IsGrounded())
+        if (IsGrounded())
         {
             // A press up to jumpTimeout (0.25s) before touching ground still triggers a jump.
             if (canJump && Time.time < lastJumpButtonTime + jumpTimeout)
             {
-                verticalSpeed = thirdPersonController.CalculateJumpVerticalSpeed(jumpHeight);
+                verticalSpeed = CalculateJumpVerticalSpeed(jumpHeight);
                 // This also reaches this component's DidJump, which sets jumping and clears
                 // lastJumpButtonTime, so one press gives one jump.
                 SendMessage("DidJump", null, SendMessageOptions.DontRequireReceiver);
@@ -216,34 +208,29 @@ public class ThirdPersonController : MonoBehaviour
 
     public void ApplyGravity()
     {
-        ThirdPersonController thirdPersonController = this;
         // While not controllable, verticalSpeed is left unchanged.
         if (isControllable)
         {
             bool jumpButton = Input.GetButton("Jump");
-            bool canControllDescent;
+            bool controlledDescent;
             // Controlled descent applies only while falling during a jump with Jump held.
             if (!canControlDescent || verticalSpeed > 0.0f || !jumpButton || !jumping)
             {
-                canControllDescent = false;
+                controlledDescent = false;
             }
             else
             {
-                canControllDescent = true;
+                controlledDescent = true;
             }
             if (jumping && !jumpingReachedApex && !(verticalSpeed > 0.0f))
             {
                 jumpingReachedApex = true;
                 SendMessage("DidJumpReachApex", null, SendMessageOptions.DontRequireReceiver);
             }
-            bool extraPowerJump;
             // This holds while rising with Jump held and below lastJumpStartHeight +
             // extraJumpHeight. Gravity is then skipped, so the rise keeps its speed.
-            if (!(extraPowerJump = thirdPersonController.IsJumping()) || !(extraPowerJump = verticalSpeed > 0.0f) || !(extraPowerJump = jumpButton) || !(extraPowerJump = transform.position.y < lastJumpStartHeight + extraJumpHeight))
-            {
-                extraPowerJump = false;
-            }
-            if (canControllDescent)
+            bool extraPowerJump = IsJumping() && verticalSpeed > 0.0f && jumpButton && transform.position.y < lastJumpStartHeight + extraJumpHeight;
+            if (controlledDescent)
             {
                 verticalSpeed -= controlledDescentGravity * Time.deltaTime;
             }
@@ -251,7 +238,7 @@ public class ThirdPersonController : MonoBehaviour
             {
                 if (extraPowerJump)
                     return;
-                if (thirdPersonController.IsGrounded())
+                if (IsGrounded())
                     verticalSpeed = 0.0f;
                 else
                     verticalSpeed -= gravity * Time.deltaTime;
@@ -277,9 +264,8 @@ public class ThirdPersonController : MonoBehaviour
 
     public void Update()
     {
-        ThirdPersonController thirdPersonController = this;
         // Nothing runs until OnModelInitialized finds the PlayerStateController on the parent.
-        if (!(bool)playerController)
+        if (!playerController)
             return;
         if (!isControllable)
         {
@@ -288,20 +274,20 @@ public class ThirdPersonController : MonoBehaviour
         }
         if (Input.GetButtonDown("Jump"))
         {
-            if (!thirdPersonController.IsJumping())
+            if (!IsJumping())
                 SendMessage("OnPlayerJumped", null, SendMessageOptions.DontRequireReceiver);
             lastJumpButtonTime = Time.time;
         }
-        thirdPersonController.UpdateSmoothedMovementDirection();
-        thirdPersonController.ApplyGravity();
-        thirdPersonController.ApplyJumping();
-        Vector3 velocity = moveDirection * moveSpeed + new Vector3((float)0, verticalSpeed, (float)0) + inAirVelocity;
+        UpdateSmoothedMovementDirection();
+        ApplyGravity();
+        ApplyJumping();
+        Vector3 velocity = moveDirection * moveSpeed + new Vector3(0, verticalSpeed, 0) + inAirVelocity;
         // Velocity is in units per second; Move expects this frame's displacement.
         velocity *= Time.deltaTime;
-        CharacterController characterController = (CharacterController)((Component)this).GetComponent(typeof(CharacterController));
+        CharacterController characterController = (CharacterController)GetComponent(typeof(CharacterController));
         // These flags drive IsGrounded until the next Move.
         collisionFlags = characterController.Move(velocity);
-        if (thirdPersonController.IsGrounded())
+        if (IsGrounded())
         {
             if (slammed)
                 slammed = false;
@@ -316,7 +302,7 @@ public class ThirdPersonController : MonoBehaviour
             if (xzMove.sqrMagnitude > 0.001f)
                 transform.rotation = Quaternion.LookRotation(xzMove);
         }
-        if (thirdPersonController.IsGrounded())
+        if (IsGrounded())
         {
             lastGroundedTime = Time.time;
             // Air control and knockback velocity stop on landing.
@@ -333,43 +319,36 @@ public class ThirdPersonController : MonoBehaviour
 
     public bool IsJumping()
     {
-        bool state = jumping;
-        if (state)
-        {
-            // A slam sets jumping through DidJump, but it is not reported as a jump.
-            state = !slammed;
-        }
-        return state;
+        // A slam sets jumping through DidJump, but it is not reported as a jump.
+        return jumping && !slammed;
     }
     public bool IsGrounded()
     {
-        return (int)(collisionFlags & (CollisionFlags.CollidedBelow)) != 0;
+        return (collisionFlags & CollisionFlags.CollidedBelow) != 0;
     }
 
     public bool InWater()
     {
-        bool isInWater = false;
-        return isInWater;
+        return false;
     }
 
     public void Slam(Vector3 momentum)
     {
-        ThirdPersonController thirdPersonController = this;
         slammed = true;
         slamMomentum = momentum.magnitude;
-        UnityEngine.Object[] ps = UnityEngine.Object.FindObjectsOfType(typeof(GameObject));
-        for (int i = 0; i < ps.Length; i++)
+        UnityEngine.Object[] gameObjects = FindObjectsOfType(typeof(GameObject));
+        for (int i = 0; i < gameObjects.Length; i++)
         {
-            ((GameObject)ps[i]).SendMessage("OnPlayerDamaged", slamMomentum * 5, SendMessageOptions.DontRequireReceiver);
+            ((GameObject)gameObjects[i]).SendMessage("OnPlayerDamaged", slamMomentum * 5, SendMessageOptions.DontRequireReceiver);
         }
         // A small knockback hop: sqrt(2 * 0.2 * 20) is about 2.83.
-        verticalSpeed = thirdPersonController.CalculateJumpVerticalSpeed(0.2f);
+        verticalSpeed = CalculateJumpVerticalSpeed(0.2f);
         // Knockback is momentum / mass * 1.8, which needs a Rigidbody on this object.
-        inAirVelocity = momentum / ((Component)this).rigidbody.mass * 1.8f;
+        inAirVelocity = momentum / rigidbody.mass * 1.8f;
         // Clearing the flags makes IsGrounded false until the next Move, so ApplyGravity does not
         // zero the hop.
         collisionFlags = CollisionFlags.None;
-        thirdPersonController.DidJump();
+        DidJump();
     }
 
     public Vector3 GetDirection()
@@ -400,26 +379,13 @@ public class ThirdPersonController : MonoBehaviour
 
     public bool IsGroundedWithTimeout()
     {
-        ThirdPersonController thirdPersonController = this;
-        bool isGrounded;
         // Stays true for groundedTimeout (0.4s) after the last grounded frame.
-        if (!(isGrounded = thirdPersonController.IsGrounded()))
-        {
-            if (isGrounded = !thirdPersonController.IsGrounded())
-            {
-                isGrounded = lastGroundedTime + groundedTimeout > Time.time;
-            }
-        }
-        return isGrounded;
+        return IsGrounded() || lastGroundedTime + groundedTimeout > Time.time;
     }
 
     public void Reset()
     {
         // Runs when the component is added or reset in the editor.
         gameObject.tag = "Player";
-    }
-
-    public void Main()
-    {
     }
 }
