@@ -132,8 +132,4 @@ public class AchievementController : MonoBehaviour
         // achievements.
         return ((Hashtable)achievements[achievementName])["objects"];
     }
-
-    public virtual void Main()
-    {
-    }
 }

@@ -185,8 +185,4 @@ public class AchievementGUI : MonoBehaviour
         NotificationFade fade = (NotificationFade)backgroundObject.GetComponent(typeof(NotificationFade));
         fade.StartCoroutine(fade.InvokeFade(disappearDelay, disappearSpeed));
     }
-
-    public virtual void Main()
-    {
-    }
 }

@@ -86,8 +86,6 @@ public class Infobox : MonoBehaviour {
 			yield return null;
 		}
 		displayColor.a = endValue;
-		
-		yield break;
 	}
 	
 	public IEnumerator Finish() {

@@ -52,14 +52,14 @@ public class NetworkRemoveAfterDelay : MonoBehaviour
 			rendererObj.material.shader = alphaShader;
 		}
 		
-		var startTime = fadeOutDuration;
+		var timeLeft = fadeOutDuration;
 
-		while ( startTime > 0 )
+		while ( timeLeft > 0 )
 		{
-			startTime -= Time.deltaTime;
+			timeLeft -= Time.deltaTime;
 			// Alpha falls from 1 to 0 over fadeOutDuration; with 2 s, at 1 s left it is 0.5. A
 			// negative remainder clamps to 0.
-			var alpha = Mathf.Lerp( 0, 1, startTime / fadeOutDuration );
+			var alpha = Mathf.Lerp( 0, 1, timeLeft / fadeOutDuration );
 			
 			// change rendering components (MeshRenderers) alpha
 			foreach ( Renderer rendererObj in renderers )
@@ -74,8 +74,4 @@ public class NetworkRemoveAfterDelay : MonoBehaviour
 	}
 	
 	public virtual void OnApplicationQuit() => Destroy( gameObject );
-
-	public virtual void Main()
-	{
-	}
 }

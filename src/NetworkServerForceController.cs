@@ -102,8 +102,4 @@ public class NetworkServerForceController : MonoBehaviour
             }
         }
     }
-
-    public virtual void Main()
-    {
-    }
 }

@@ -52,8 +52,4 @@ public class NotificationFade : MonoBehaviour
         // destruction.
         Destroy(gameObject, 3.0f / fadeSpeed);
     }
-
-    public virtual void Main()
-    {
-    }
 }

@@ -84,8 +84,4 @@ public class PushLight : MonoBehaviour
         if (Vector3.Distance(heightIgnored, initialHeightIgnored) > 5)
             TriggerComplete();
     }
-
-    public virtual void Main()
-    {
-    }
 }

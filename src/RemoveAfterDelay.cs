@@ -23,7 +23,7 @@ public class RemoveAfterDelay : MonoBehaviour
 	/// </summary>
 	public IEnumerator Start()
 	{
-		this.renderers = base.gameObject.GetComponentsInChildren(typeof(Renderer));
+		this.renderers = gameObject.GetComponentsInChildren(typeof(Renderer));
 		if (this.enableFade)
 		{
 			yield return this.StartCoroutine_Auto(this.FadeOut(this.delay));
@@ -32,8 +32,7 @@ public class RemoveAfterDelay : MonoBehaviour
 		{
 			yield return new WaitForSeconds(this.delay);
 		}
-		UnityEngine.Object.Destroy(base.gameObject);
-		yield break;
+		Destroy(gameObject);
 	}
 
 	public IEnumerator FadeOut(float delay)
@@ -60,15 +59,10 @@ public class RemoveAfterDelay : MonoBehaviour
 			}
 			yield return null;
 		}
-		yield break;
 	}
 
 	public void OnApplicationQuit()
 	{
-		UnityEngine.Object.Destroy(base.gameObject);
-	}
-
-	public void Main()
-	{
+		Destroy(gameObject);
 	}
 }

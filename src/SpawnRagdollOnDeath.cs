@@ -9,7 +9,7 @@ public class SpawnRagdollOnDeath : MonoBehaviour
 	RevisedOrbitCamera orbitCamera;
 	public void Start()
 	{	
-		orbitCamera = (RevisedOrbitCamera)((Component)Camera.main).GetComponent(typeof(RevisedOrbitCamera));
+		orbitCamera = (RevisedOrbitCamera)Camera.main.GetComponent(typeof(RevisedOrbitCamera));
 	}
 
 	/// <summary>
@@ -20,19 +20,18 @@ public class SpawnRagdollOnDeath : MonoBehaviour
 	{
 		//These two lines are to simulate the lag that would occur in a network environment
 		yield return new WaitForSeconds(0.1f);
-		UnityEngine.Object.Destroy(base.gameObject);
+		Destroy(gameObject);
 		Transform ragdoll = this.SpawnRagdoll();
 		//Orbit camera stuff
 		if(player == Network.player){
 			orbitCamera.SetRagdollTarget (ragdoll);
 		}
-		yield break;
 	}
 
 	public Transform SpawnRagdoll()
 	{
-		Transform newRagdoll = (Transform)UnityEngine.Object.Instantiate(this.ragdoll, this.transform.position, this.transform.rotation);
-		Component[] renderers = base.GetComponentsInChildren(typeof(SkinnedMeshRenderer));
+		Transform newRagdoll = (Transform)Instantiate(this.ragdoll, this.transform.position, this.transform.rotation);
+		Component[] renderers = GetComponentsInChildren(typeof(SkinnedMeshRenderer));
 		Component[] ragdollRenderers = newRagdoll.GetComponentsInChildren(typeof(SkinnedMeshRenderer));
 		// Renderers and bones are paired by index, so the ragdoll prefab needs the same renderer
 		// and bone order as this character. Only bones with a CharacterJoint take the pose.
@@ -51,21 +50,17 @@ public class SpawnRagdollOnDeath : MonoBehaviour
 				}
 			}
 		}
-		KinematicsAttributes kinematics = (KinematicsAttributes)((Component)this).GetComponent(typeof(KinematicsAttributes));
+		KinematicsAttributes kinematics = (KinematicsAttributes)GetComponent(typeof(KinematicsAttributes));
 		// The ragdoll keeps half the character's velocity. It is set on the root and on every
 		// child rigidbody so the limbs move together.
 		Vector3 velocity = kinematics.velocity * 0.5f;
 		newRagdoll.rigidbody.velocity = velocity;
-		Component[] rb = ((Component)newRagdoll).GetComponentsInChildren(typeof(Rigidbody));
-		foreach(Rigidbody ragdollRB in rb)
+		Component[] rigidbodies = newRagdoll.GetComponentsInChildren(typeof(Rigidbody));
+		foreach(Rigidbody ragdollRB in rigidbodies)
 		{
 			ragdollRB.velocity = velocity;
 		}
 
 		return newRagdoll;
-	}
-
-	public void Main()
-	{
 	}
 }
