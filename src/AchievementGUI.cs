@@ -132,7 +132,7 @@ public class AchievementGUI : MonoBehaviour
     public void CreateAchievementNotification(object achievementName, object description)
     {
 
-        achievementString += (string)(achievementName + " - " + description + "\n");
+        achievementString += achievementName + " - " + description + "\n";
 
         // Centred horizontally. Vertically it sits a fifth of the free height up from the bottom,
         // because GUITexture pixel coordinates start at the bottom-left.

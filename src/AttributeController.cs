@@ -39,6 +39,6 @@ public class AttributeController : MonoBehaviour {
             attributes.eSenseType = 1;
         }
 
-        attributes.eSenseValue = checked((int)(attributes.eSenseType == 1 ? ThinkGearEx.attention : ThinkGearEx.meditation));
+        attributes.eSenseValue = (int)(attributes.eSenseType == 1 ? ThinkGearEx.attention : ThinkGearEx.meditation);
     }
 }

@@ -16,7 +16,7 @@ public class DeformSelection : MonoBehaviour {
 		Vector3[] vertices = new Vector3[baseVertices.Length];		
 
 		if(renderer.enabled) {
-			float updateY = transform.position.y; // set the base height for determining distances
+			float baseY = transform.position.y; // set the base height for determining distances
 			for(int i=0;i<vertices.Length;i++) { // for every vertex
 				Vector3 vert = baseVertices[i]; // get the base vertex position
 				Vector3 tilePos = transform.position;
@@ -25,7 +25,7 @@ public class DeformSelection : MonoBehaviour {
 				Vector3 worldPos = new Vector3(vert.x * transform.localScale.x + tilePos.x, 0, vert.z*transform.localScale.z+tilePos.z);	
 				// Terrain height relative to the object, in local units, plus a 0.045 lift. For
 				// example terrain 10, object y 8, scale y 2 gives (10-8)/2+0.045 = 1.045.
-				vert.y = (Terrain.activeTerrain.SampleHeight(worldPos) - updateY) / transform.localScale.y + 0.045f;
+				vert.y = (Terrain.activeTerrain.SampleHeight(worldPos) - baseY) / transform.localScale.y + 0.045f;
 
 				vertices[i] = vert;
 			}

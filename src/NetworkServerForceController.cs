@@ -46,13 +46,13 @@ public class NetworkServerForceController : MonoBehaviour
         GameObject selectedObject = null;
         Transform character = null;
 
-        var fireShouldBurn = 0;
+        var burnHeat = 0;
 
         foreach (PlayerAttributes attribute in attributes)
         {
             if (attribute && attribute.character && attribute.state == PlayerAttributes.PlayerStates.ATTACHED)
             {
-                fireShouldBurn = 0;
+                burnHeat = 0;
                 character = attribute.character;
                 eSense = attribute.eSenseValue;
                 selectedObject = attribute.selectedObject;
@@ -84,18 +84,18 @@ public class NetworkServerForceController : MonoBehaviour
                     {
                         // Height above the player sets the divisor: y*y*3/5 from 5 upward (y = 10
                         // gives 60), else 15. This matches y = 5, so the curve has no jump.
-                        float distance = (distanceToTarget.y >= 5) ? (((float)distanceToTarget.y * (float)distanceToTarget.y * 3) / 5) : 15;
+                        float divisor = (distanceToTarget.y >= 5) ? ((distanceToTarget.y * distanceToTarget.y * 3) / 5) : 15;
                         // Lift scales with mass. For example, mass 2, eSense 38 and divisor 60
                         // give about 4.17, and the sine adds at most one unit of wobble.
-                        force = Vector3.up * (weight * 1.25f * (eSense + 62) / distance + Mathf.Sin(Time.time * 9));
+                        force = Vector3.up * (weight * 1.25f * (eSense + 62) / divisor + Mathf.Sin(Time.time * 9));
                     }
                     else if (mode == PlayerAttributes.WeaponStates.BURN)
                     {
-                        fireShouldBurn += eSense;
+                        burnHeat += eSense;
                     }
 
-                    if (fireShouldBurn > 0)
-                        selectedObject.SendMessage("TriggerBurn", fireShouldBurn, SendMessageOptions.DontRequireReceiver);
+                    if (burnHeat > 0)
+                        selectedObject.SendMessage("TriggerBurn", burnHeat, SendMessageOptions.DontRequireReceiver);
 
                     selectedObject.rigidbody.AddForce(force);
                 }

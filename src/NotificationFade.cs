@@ -30,9 +30,9 @@ public class NotificationFade : MonoBehaviour
             }
             GUITexture texture = (GUITexture)GetComponentInChildren(typeof(GUITexture));
             float newAlpha = Mathf.Lerp(texture.color.a, 0, fadeSpeed * Time.deltaTime);
-            var color2 = texture.color;
-            color2.a = newAlpha;
-            texture.color = color2;
+            var textureColor = texture.color;
+            textureColor.a = newAlpha;
+            texture.color = textureColor;
         }
     }
 

@@ -52,9 +52,9 @@ public class PowIndicator : MonoBehaviour {
 			
 			// chargeValue runs 0 to 100. At 50 the fill is half the full width and height, grown
 			// out from the center.
-			float fper = attributes.chargeValue / 100.0f;
-			Vector2 fvec = new Vector2(fper * (fillRectFull.width + 0), fper * (fillRectFull.height + 0));
-			Rect fillRect = new Rect(powPosition.x - fvec.x / 2, Screen.height - powPosition.y - fvec.y / 2, fvec.x, fvec.y);
+			float fillFraction = attributes.chargeValue / 100.0f;
+			Vector2 fillSize = new Vector2(fillFraction * fillRectFull.width, fillFraction * fillRectFull.height);
+			Rect fillRect = new Rect(powPosition.x - fillSize.x / 2, Screen.height - powPosition.y - fillSize.y / 2, fillSize.x, fillSize.y);
 			
 			GUI.color = fillColor;
 			GUI.DrawTexture(fillRect, fillTexture);

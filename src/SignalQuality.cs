@@ -27,21 +27,21 @@ public class SignalQuality : MonoBehaviour {
 					// Lower values mean a better signal, and 200 means off the head. Below 26
 					// shows meters[4], 26-49 meters[3], 50-74 meters[2], 75-99 meters[1], 100 and
 					// up meters[0]. meters needs at least five textures.
-					float meter = ThinkGearEx.poorSignal;				
-					if (meter == 200)
+					float signal = ThinkGearEx.poorSignal;				
+					if (signal == 200)
 						GUILayout.Label(offHead);					        
-					else if (meter < 26) 
+					else if (signal < 26) 
 						GUILayout.Label(meters[4]);
-					else if (meter >= 25 && meter < 50)
+					else if (signal >= 25 && signal < 50)
 						GUILayout.Label(meters[3]);
-					else if (meter >= 50 && meter < 75)
+					else if (signal >= 50 && signal < 75)
 						GUILayout.Label(meters[2]);
-					else if (meter >= 75 && meter < 100)
+					else if (signal >= 75 && signal < 100)
 						GUILayout.Label(meters[1]);
-					else if (meter >= 100)
+					else if (signal >= 100)
 						GUILayout.Label(meters[0]);
 					else // indicates some unknown bug
-						GUILayout.Label( meter.ToString() );					
+						GUILayout.Label( signal.ToString() );					
 				GUILayout.EndHorizontal();
 				GUILayout.Space(10);
 			GUILayout.EndHorizontal();

@@ -82,8 +82,8 @@ public class TargetHighlight : MonoBehaviour {
 				} else if(selectedObject && playerAttributes.activeWeapon == PlayerAttributes.WeaponStates.Lifter) {
 					// Charge grows only above an eSense reading of 40. At 100 it gains 25 per
 					// second, and at 70 it gains 12.5. A full charge takes 4 seconds at best.
-					float wp = Mathf.Clamp((playerAttributes.eSenseValue - 40.0f) / 60.0f, 0, 1);
-					playerAttributes.chargeValue = Mathf.Clamp(playerAttributes.chargeValue + (Time.deltaTime * 25.0f) * wp, 0.0f, 100.0f);
+					float chargeRate = Mathf.Clamp((playerAttributes.eSenseValue - 40.0f) / 60.0f, 0, 1);
+					playerAttributes.chargeValue = Mathf.Clamp(playerAttributes.chargeValue + (Time.deltaTime * 25.0f) * chargeRate, 0.0f, 100.0f);
 				}
 			} else if(Input.GetButtonUp("Fire1") && selectedObject && playerAttributes.activeWeapon == PlayerAttributes.WeaponStates.Lifter) {
 				Vector3 force = selectedObject.transform.position - playerAttributes.character.position;
@@ -110,10 +110,10 @@ public class TargetHighlight : MonoBehaviour {
 			if(Vector3.Distance(selectedObject.transform.position, playerAttributes.character.position) > range) {
 				DeselectObject();
 			} else {
-				float lscale = NSUtil.LongestSide(selectedObject);
+				float longestSide = NSUtil.LongestSide(selectedObject);
 				
 				// A longest side of 3 gives a plane scale of 0.5.
-				selectionPlane.transform.localScale = Vector3.one * lscale / 6.0f;
+				selectionPlane.transform.localScale = Vector3.one * longestSide / 6.0f;
 				Vector3 center = new Vector3(selectedObject.rigidbody.worldCenterOfMass.x, 0, selectedObject.rigidbody.worldCenterOfMass.z);
 				// The plane sits on the terrain under the center of mass, so an active terrain is
 				// required.

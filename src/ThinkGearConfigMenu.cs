@@ -139,8 +139,7 @@ public class ThinkGearConfigMenu : MonoBehaviour {
 			// index is cast to.
 			if(lastLanguageIndex != languageIndex) {
 				lastLanguageIndex = languageIndex;
-				Localizer.Language language = (Localizer.Language)languageIndex;
-				Localizer.SetLanguage(language);
+				Localizer.SetLanguage((Localizer.Language)languageIndex);
 			}
 		}
 	}

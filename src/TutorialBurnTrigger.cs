@@ -31,16 +31,16 @@ public class TutorialBurnTrigger : MonoBehaviour
         foreach (GameObject go in FindObjectsOfType(typeof(GameObject)))
             go.SendMessage("OnAchievementCompleted", SendMessageOptions.DontRequireReceiver);
 
-        RemoveAfterDelay bvr = null;
+        RemoveAfterDelay remover = null;
         foreach (GameObject go in destroyObjects)
         {
             // Unassigned or already destroyed entries are skipped.
             if (!go)
                 continue;
-            bvr = (RemoveAfterDelay) go.AddComponent(typeof(RemoveAfterDelay));
+            remover = (RemoveAfterDelay) go.AddComponent(typeof(RemoveAfterDelay));
             // A zero delay with fading on starts the removal at once.
-            bvr.enableFade = true;
-            bvr.delay = 0;
+            remover.enableFade = true;
+            remover.delay = 0;
         }
 
         enabled = true;

@@ -53,9 +53,9 @@ public class TutorialEntryTrigger : MonoBehaviour
                 audio.Play();
             }
             // The entering object fades out along with the listed objects.
-            RemoveAfterDelay bvr = (RemoveAfterDelay) other.gameObject.AddComponent(typeof(RemoveAfterDelay));
-            bvr.enableFade = true;
-            bvr.delay = 0;
+            RemoveAfterDelay remover = (RemoveAfterDelay) other.gameObject.AddComponent(typeof(RemoveAfterDelay));
+            remover.enableFade = true;
+            remover.delay = 0;
 
             // Unassigned or destroyed entries are skipped, and each remaining one fades with no
             // delay.
@@ -63,9 +63,9 @@ public class TutorialEntryTrigger : MonoBehaviour
             {
                 if (!go)
                     continue;
-                bvr = (RemoveAfterDelay) go.AddComponent(typeof(RemoveAfterDelay));
-                bvr.enableFade = true;
-                bvr.delay = 0;
+                remover = (RemoveAfterDelay) go.AddComponent(typeof(RemoveAfterDelay));
+                remover.enableFade = true;
+                remover.delay = 0;
             }
 
             // Every entry needs both fields set; the copy takes the marker's position and

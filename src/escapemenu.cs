@@ -87,13 +87,13 @@ public class escapemenu : MonoBehaviour {
 				if(GUILayout.Button(Localizer.Content["escapemenu"]["world"])) {
 					// Every GameObject is asked, and whichever one handles OnRequestLevelLoad
 					// loads it. The name must match a scene in the build.
-					foreach(GameObject home in FindObjectsOfType(typeof(GameObject))) {
-						 home.SendMessage("OnRequestLevelLoad", "Arena Park", SendMessageOptions.DontRequireReceiver);
+					foreach(GameObject go in FindObjectsOfType(typeof(GameObject))) {
+						 go.SendMessage("OnRequestLevelLoad", "Arena Park", SendMessageOptions.DontRequireReceiver);
 					}
 				}
 				if(GUILayout.Button(Localizer.Content["escapemenu"]["blackspace"])) {
-					foreach(GameObject home in FindObjectsOfType(typeof(GameObject))) {
-						 home.SendMessage("OnRequestLevelLoad", "The Training Grounds", SendMessageOptions.DontRequireReceiver);
+					foreach(GameObject go in FindObjectsOfType(typeof(GameObject))) {
+						 go.SendMessage("OnRequestLevelLoad", "The Training Grounds", SendMessageOptions.DontRequireReceiver);
 					}
 				}
 			GUILayout.EndVertical();
