@@ -6,12 +6,12 @@ public class PlayerAnimation : MonoBehaviour {
 	public float runSpeedScale = 1.0f;
 	public float walkSpeedScale = 1.0f;
 	
-	private UnityEngine.Animation modelAnimation;
+	private Animation modelAnimation;
 	private PlayerAttributes playerAttributes;
 	private ThirdPersonController playerController;
 		
 	public void Start() {
-		modelAnimation = GetComponent(typeof(UnityEngine.Animation)) as UnityEngine.Animation;
+		modelAnimation = GetComponent(typeof(Animation)) as Animation;
 		playerController = GetComponent(typeof(ThirdPersonController)) as ThirdPersonController;
 
 		modelAnimation.wrapMode = WrapMode.Loop;

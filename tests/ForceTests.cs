@@ -11,7 +11,7 @@ public class ForceTests : GameTest
 	/// <summary>Readings held still; AttributeController's next sample (every 0.5 s) picks them up.</summary>
 	static void Reading(float attention, float meditation)
 	{
-		Readings(attention, meditation);
+		HoldReadings(attention, meditation);
 		StandIn.Seconds(0.5f);
 	}
 

@@ -47,7 +47,7 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>Holds the headset readings still (the demo stream would move them).</summary>
-	protected static void Readings(float attention, float meditation)
+	protected static void HoldReadings(float attention, float meditation)
 	{
 		Driver.enabled = false;
 		ThinkGearEx.attention = attention;

@@ -189,7 +189,7 @@ public class MenuTests : GameTest
 			Lobby();
 			var events = Events();
 			Assert.True(Shows("Label \"No servers found.\""));
-			File.WriteAllText(StandIn.MasterServerFile, other.Id + "\tNeuroBoyDeathmatch\tOther\tTheir game\t25000\t32\t2\n");
+			File.WriteAllText(StandIn.MasterServerFile, other.Id + "\tNeuroBoyDeathmatch\tOther\tTheir game\t" + GamePort + "\t32\t2\n");
 			StandIn.Frame();
 			Assert.True(Shows("Label \"No servers found.\""));
 			Click("Refresh");

@@ -8,7 +8,7 @@ public class TutorialTests : GameTest
 	public void TheTutorialRunsFromTheFirstInfoboxThroughGateAndCrateToTheArena()
 	{
 		StartTutorial();
-		Readings(70, 70);
+		HoldReadings(70, 70);
 		StandIn.Seconds(0.5f);
 		Assert.True(Shows("Label \"Moving objects\""));
 
