@@ -63,11 +63,11 @@ public class AchievementGUI : MonoBehaviour
 
         switch (language)
         {
-            case ("ko"):
+            case "ko":
                 headerFont = headerFontKo;
                 descriptionFont = descriptionFontKo;
                 break;
-            case ("en"):
+            case "en":
                 headerFont = headerFontEn;
                 descriptionFont = descriptionFontEn;
                 break;
